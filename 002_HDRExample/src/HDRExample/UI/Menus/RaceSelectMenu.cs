@@ -1,0 +1,77 @@
+using Microsoft.Xna.Framework;
+using Indiefreaks.AceOnSteroids.UI;
+using GTAttack.GUI;
+using Microsoft.Xna.Framework.Graphics;
+using GTAttack.Logic;
+using GTAttack.Sessions;
+using GTAttack.Devices;
+using HDRExample.Screens;
+using Indiefreaks.Xna.InputDeviceManager;
+
+namespace HDRExample.UI.Menus
+{
+    public class RaceSelectMenu : GTAttack.GUI.Screen
+    {
+        public MenuButton racetypebutton; 
+        public MenuButton lapspointsbutton; 
+        public MenuButton track; 
+
+        Image BButton;
+        Label BLabel;
+
+        public RaceSelectMenu()
+            : base(true, true, SessionManager.GetIdentifiedPlayer(LogicalPlayerIndex.One).Input)
+        {
+            racetypebutton = new MenuButton("BATTLE", false);
+            racetypebutton.LoadContent(null, HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2);
+            
+            lapspointsbutton = new MenuButton("LAPS 5", false);
+            lapspointsbutton.LoadContent(null, (HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2));
+
+            // Starts on the first track name, so tracknames must not be empty.
+            track = new MenuButton(SelectTrackGameState.tracknames[0], false);
+            track.LoadContent(null, HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2);
+
+            Add(racetypebutton);
+            Add(lapspointsbutton);
+            Add(track);
+
+
+            BButton = new Image("Images/ButtonB");
+            BButton.Scale = new Vector2(.6f);
+            BButton.LoadContent(null, HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2);
+            BButton.X = 105;
+            BButton.Y = 580;
+
+            BLabel = new Label("Fonts/RaceText", "BACK");
+            BLabel.LoadContent(null, HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2);
+            // Puts BACK 7 right of the B image and 14 lower, so BButton's position must be set
+            // first.
+            BLabel.X = 7 + BButton.X + BButton.Width;
+            BLabel.Y = 14 + BButton.Y;
+            BLabel.TextColor = Color.Red;
+   
+
+            Add(BButton);
+            Add(BLabel);
+        }
+
+        public void LoadContent()
+        {
+            // Centers each button on x = 640 from its selected background's width, e.g. width 300
+            // gives X = 490. Needs the textures loaded in the constructor.
+            racetypebutton.X = 640 - (int)((racetypebutton.Selected.BackgroundTexture.Width / 2));
+            // Rows sit 48 apart: 250, 298, 346.
+            racetypebutton.Y = 250;
+            racetypebutton.CenterTextOnBackground();
+
+            lapspointsbutton.X = 640 - (int)((lapspointsbutton.Selected.BackgroundTexture.Width / 2));
+            lapspointsbutton.Y = 298;
+            lapspointsbutton.CenterTextOnBackground();
+
+            track.X = 640 - (int)((track.Selected.BackgroundTexture.Width / 2));
+            track.Y = 346;
+            track.CenterTextOnBackground();
+        }
+    }
+}
