@@ -4,12 +4,9 @@ using SynapseGaming.LightingSystem.Core;
 using BEPUphysics;
 using BEPUphysics.Vehicle;
 using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Game;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Serialization;
 using BEPUphysics.BroadPhaseEntries;
-using BEPUphysics.Settings;
-using BEPUphysics.Materials;
 
 namespace BEPUVehiclePlugin
 {

@@ -7,7 +7,6 @@ using BEPUphysics;
 using BEPUphysics.Vehicle;
 using SynapseGaming.LightingSystem.Editor;
 using SynapseGaming.LightingSystem.Effects;
-using SynapseGaming.LightingSystem.Game;
 using SynapseGaming.LightingSystem.Rendering;
 using System.Runtime.Serialization;
 using SynapseGaming.LightingSystem.Serialization;

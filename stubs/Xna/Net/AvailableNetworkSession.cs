@@ -1,0 +1,29 @@
+// Stand-in for XNA's AvailableNetworkSession (Microsoft.Xna.Framework.Net): a session found by
+// NetworkSession.Find, as it was when found.
+namespace Microsoft.Xna.Framework.Net
+{
+    public class AvailableNetworkSession
+    {
+        internal HostedSession Hosted { get; private set; }
+        internal int MaxLocalGamers { get; private set; }
+
+        public int CurrentGamerCount { get; private set; }
+        public string HostGamertag { get; private set; }
+        public int OpenPrivateGamerSlots { get; private set; }
+        public int OpenPublicGamerSlots { get; private set; }
+        public NetworkSessionProperties SessionProperties { get; private set; }
+        public QualityOfService QualityOfService { get; private set; }
+
+        internal AvailableNetworkSession(HostedSession hosted, int maxLocalGamers)
+        {
+            Hosted = hosted;
+            MaxLocalGamers = maxLocalGamers;
+            CurrentGamerCount = hosted.GamerCount;
+            HostGamertag = hosted.Host.LocalGamers[0].Gamertag;
+            OpenPrivateGamerSlots = hosted.PrivateGamerSlots;
+            OpenPublicGamerSlots = System.Math.Max(0, hosted.MaxGamers - hosted.PrivateGamerSlots - CurrentGamerCount);
+            SessionProperties = hosted.Properties;
+            QualityOfService = new QualityOfService();
+        }
+    }
+}
