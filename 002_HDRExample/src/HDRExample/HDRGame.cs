@@ -13,14 +13,11 @@ using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Effects;
 using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Effects.Deferred;
 using SynapseGaming.LightingSystem.Lights;
 using SynapseGaming.LightingSystem.Shadows;
-using SynapseGaming.LightingSystem.Utilities;
 
 using BEPUphysics;
 using BEPUphysics.Entities;
-using BEPUphysics.MathExtensions;
 using BEPUphysics.Collidables;
 
 using BEPUPlugin;
@@ -32,7 +29,6 @@ using GTAttack.Particles;
 using Indiefreaks.AceOnSteroids;
 using GTAttack.Camera;
 
-using GTAttack.Screens;
 using HDRExample.Storage;
 using GTAttack.Sessions.Live;
 using GTAttack.GUI;

@@ -1,6 +1,5 @@
 using GTAttack.Core;
 using GTAttack.GUI;
-using GTAttack.Levels;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,5 +1,4 @@
 using System;
-using GTAttack.Sessions.Xbox;
 
 namespace GTAttack.Sessions
 {

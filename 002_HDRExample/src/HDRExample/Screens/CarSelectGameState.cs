@@ -4,7 +4,6 @@ using GTAttack.Core;
 using GTAttack.GUI;
 using GTAttack.Input;
 using GTAttack.Camera;
-using GTAttack.Async;
 using GTAttack.Sessions;
 using GTAttack.Logic;
 using BEPUPlugin;
@@ -423,7 +422,7 @@ namespace HDRExample.Screens
                     // Single player starts as soon as player one confirms. Split screen needs both
                     // players confirmed. The !back check keeps a back-out from also starting the
                     // race.
-                    if ((!HDRGame.useSplitScreen && !firstupdate) || (!firstupdate && !firstupdate2 && !back))
+                    if ((!HDRGame.useSplitScreen && !firstupdate && !back) || (!firstupdate && !firstupdate2 && !back))
                     {
 
                         back = true;
@@ -456,7 +455,7 @@ namespace HDRExample.Screens
                 Application.SunBurn.GetManager<ISessionManager>().PlayerLogoff -= this.PlayerLogOff;
                 this.spriteBatch.Dispose();
                 spriteBatch = null;
-                if (HDRGame.gameType == GameType.Arcade || HDRGame.gameType == GameType.SplitScreen)
+                if (HDRGame.gameType == GameType.QuickRace || HDRGame.gameType == GameType.SplitScreen)
                 {
                     (HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2).Unload();
                     // Swaps which content manager the next screen uses. The one just unloaded
@@ -495,7 +494,7 @@ namespace HDRExample.Screens
 
                 // spriteBatch and the content manager are released only for these game types. No
                 // state is loaded for others, but the music is still stopped below.
-                if (HDRGame.gameType == GameType.Arcade || HDRGame.gameType == GameType.Career || HDRGame.gameType == GameType.SplitScreen)
+                if (HDRGame.gameType == GameType.QuickRace || HDRGame.gameType == GameType.Career || HDRGame.gameType == GameType.SplitScreen)
                 {
                     this.spriteBatch.Dispose();
                     spriteBatch = null;

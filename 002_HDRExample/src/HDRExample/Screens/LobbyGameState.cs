@@ -12,7 +12,6 @@ using GTAttack.Input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
 using GTAttack.Core;
-using GTAttack.Scenes;
 using Indiefreaks.AceOnSteroids.UI;
 using HDRExample.UI.Menus;
 using Indiefreaks.AceOnSteroids;
@@ -369,7 +368,7 @@ namespace HDRExample.Screens
             if (LiveSessionManager._networkSession.LocalGamers.Count > 0)
             {
                 // Car packet layout: packet type byte, then the car index as a byte (0..5).
-                writer.Write((byte)GamePacketType.CAR_TYPE);
+                writer.Write((byte)MessageTypes.CarSelect);
                 writer.Write((byte)carcounter);
                 LiveSessionManager._networkSession.LocalGamers[0].SendData(writer, SendDataOptions.ReliableInOrder, e);
             }
@@ -519,7 +518,7 @@ namespace HDRExample.Screens
                         // The new car is sent to every remote gamer individually.
                         foreach (NetworkGamer gamer in LiveSessionManager._networkSession.RemoteGamers)
                         {
-                            writer.Write((byte)GamePacketType.CAR_TYPE);
+                            writer.Write((byte)MessageTypes.CarSelect);
                             writer.Write((byte)carcounter);
                             LiveSessionManager._networkSession.LocalGamers[0].SendData(writer, SendDataOptions.ReliableInOrder, gamer);
                         }
@@ -536,7 +535,7 @@ namespace HDRExample.Screens
                         HDRGame.Car = (CarType)carcounter;
                         foreach (NetworkGamer gamer in LiveSessionManager._networkSession.RemoteGamers)
                         {
-                            writer.Write((byte)GamePacketType.CAR_TYPE);
+                            writer.Write((byte)MessageTypes.CarSelect);
                             writer.Write((byte)carcounter);
                             LiveSessionManager._networkSession.LocalGamers[0].SendData(writer, SendDataOptions.ReliableInOrder, gamer);
                         }
@@ -956,7 +955,7 @@ namespace HDRExample.Screens
             {
                 foreach (NetworkGamer gamer in LiveSessionManager._networkSession.RemoteGamers)
                 {
-                    writer.Write((byte)GamePacketType.RACE_INFO);
+                    writer.Write((byte)MessageTypes.RaceInfo);
                     writer.Write((byte)racestyle);
                     writer.Write((byte)laps);
                     writer.Write((byte)points);

@@ -1,11 +1,7 @@
 using System;
 using GTAttack.Input;
 using GTAttack.Logic;
-using GTAttack.Graphics.Resolutions;
 using Indiefreaks.AceOnSteroids;
-using HDRExample.Levels;
-using Indiefreaks.Xna.InputSystem;
-using Indiefreaks.Xna.ThreeDeePrimitives;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -22,18 +18,9 @@ using BEPUphysics.BroadPhaseEntries;
 using SynapseGaming.LightingSystem.Rendering;
 using BEPUphysics.Entities.Prefabs;
 using SynapseGaming.LightingSystem.Lights;
-using SynapseGaming.LightingSystem.Core.Logic;
 using BEPUphysics.Entities;
-using BEPUphysicsDrawer.Models;
 using GTAttack.Sessions;
-using Indiefreaks.Handling.Animations;
-using SynapseGaming.LightingSystem.Effects.Passes;
-using Indiefreaks.Xna.Effects.PostProcess;
 using System.ComponentModel.Design.Serialization;
-using Indiefreaks.Handling.Definition;
-using Indiefreaks.Handling.Controller;
-using Indiefreaks.Xna.GameStates;
-using Indiefreaks.Xna.Network;
 
 namespace HDRExample.Screens
 {
@@ -85,7 +72,7 @@ namespace HDRExample.Screens
                     // A new delegate built on the same instance and method compares equal, so this
                     // removes the handler added in the constructor.
                     Application.SunBurn.GetManager<ISessionManager>(true).PlayerLogoff -= new System.EventHandler<GTAttack.Sessions.IdentifiedPlayerEventArgs>(PlayerLogOff);
-                    if (HDRGame.gameType == GameType.SinglePlayer || HDRGame.gameType == GameType.Live || HDRGame.gameType == GameType.SplitScreen)
+                    if (HDRGame.gameType == GameType.QuickRace || HDRGame.gameType == GameType.Live || HDRGame.gameType == GameType.SplitScreen)
                     {
                         // Unloads the content manager this state's assets came from, then flips
                         // Use1 so the next state loads through the other manager.

@@ -81,7 +81,7 @@ namespace HDRExample.Screens
 			spritebatch.Draw(background, new Rectangle(0, 0, 1280, 720), null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 1f);
 			spritebatch.Draw(trackimages[track], new Rectangle(640 - trackimages[track].Width / 2, 300, 512, 256), null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.5f);
 
-			spritebatch.DrawString(font, HDRGame.raceStyle == RaceStyle.Regular ? "LAPS" : "POINTS", new Vector2( menu.LapsButton.X - menu.TrackSelectButton.Selected.BackgroundTexture.Width / 2,menu.LapsButton.Y + menu.TrackSelectButton.Selected.BackgroundTexture.Height / 2 - 13), Color.Yellow);
+			spritebatch.DrawString(font, HDRGame.raceStyle == RaceStyle.Battle ? "LAPS" : "POINTS", new Vector2( menu.LapsButton.X - menu.TrackSelectButton.Selected.BackgroundTexture.Width / 2,menu.LapsButton.Y + menu.TrackSelectButton.Selected.BackgroundTexture.Height / 2 - 13), Color.Yellow);
 			spritebatch.DrawString(font, "TRACK", new Vector2(menu.TrackSelectButton.X - menu.TrackSelectButton.Selected.BackgroundTexture.Width / 2, menu.TrackSelectButton.Y + menu.TrackSelectButton.Selected.BackgroundTexture.Height / 2 - 13), Color.Yellow);
 			spritebatch.End();
 			base.Draw( gameTime);
@@ -155,7 +155,7 @@ namespace HDRExample.Screens
 
 		void OnLapCountIncrease(object sender, EventArgs e)
 		{
-			if (HDRGame.raceStyle == RaceStyle.Regular) {
+			if (HDRGame.raceStyle == RaceStyle.Battle) {
 				// Laps are stored zero-based and shown plus one, so 0..99 displays as 1..100 and
 				// the start value 2 shows as 3.
 				laps = (laps = (laps + 1) % 100);
@@ -178,7 +178,7 @@ namespace HDRExample.Screens
 
 		void OnLapCountDecrease(object sender, EventArgs e)
 		{
-			if (HDRGame.raceStyle == RaceStyle.Regular) {
+			if (HDRGame.raceStyle == RaceStyle.Battle) {
 
 				if ((laps = laps - 1) < 0)
 				{
@@ -241,9 +241,9 @@ namespace HDRExample.Screens
 				{
 					Application.SunBurn.GetManager<ISessionManager>().PlayerLogoff -= PlayerLogOff;
 					SunBurn.GetManager<IGuiManager>().Clear();
-					// The choices are only stored and car selection only loaded for online or
+					// The choices are only stored and car selection only loaded for quick-race or
 					// split-screen games.
-					if (HDRGame.gameType == GameType.OnlineGame || HDRGame.gameType == GameType.SplitScreen)
+					if (HDRGame.gameType == GameType.QuickRace || HDRGame.gameType == GameType.SplitScreen)
 					{
 						spritebatch.Dispose();
 						spritebatch = null;

@@ -12,7 +12,6 @@ using BEPUphysics;
 using BEPUPlugin;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SynapseGaming.LightingSystem.Rendering.Models;
 using GTAttack.Camera;
 using GTAttack.Core;
 using GTAttack.Input;
@@ -20,7 +19,6 @@ using GTAttack.Logic;
 using GTAttack.Sessions;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Editor.Gui;
 using BEPUPlugin.Components;
 using BEPUphysics.Entities;
 using BEPUphysics.Entities.Prefabs;
@@ -28,12 +26,9 @@ using SynapseGaming.LightingSystem.Components;
 using ProjectMercury;
 using ProjectMercury.Emitters;
 using ProjectMercury.Modifiers;
-using ProjectMercury.Perceptors;
 using BEPUphysics.BroadPhaseEntries;
-using GTAttack.Gui;
 using Indiefreaks.AceOnSteroids;
 using Indiefreaks.AceOnSteroids.Layers;
-using HDRExample.LiveSessions.Gui;
 using HDRExample.LiveSessions.Live;
 using HDRExample.Vehicle;
 
@@ -421,7 +416,7 @@ namespace HDRExample.Screens
 
             if (sessionstarted)
             {
-                if (HDRGame.raceStyle == RaceStyle.Circuit || HDRGame.raceStyle == RaceStyle.Poker)
+                if (HDRGame.raceStyle == RaceStyle.Battle || HDRGame.raceStyle == RaceStyle.Poker)
                 {
                     camera.TargetPosition = (hull.PhysicsEntity as Entity).Position;
                     // With inverted controls active, the camera turns upside down by flipping its
@@ -483,7 +478,7 @@ namespace HDRExample.Screens
                 // main camera.
                 ViewProjection = camera.ViewMatrix * camera.ProjectionMatrix;
 
-                if (HDRGame.raceStyle == RaceStyle.Circuit)
+                if (HDRGame.raceStyle == RaceStyle.Battle)
                 {
                     Lap = "LAP " + (trackmanager.PlayerCompetitor.CurrentLap) + "/" + trackmanager.GetTotalLaps();
                     // Truncates the time to two decimals. For example, 12.3456 seconds becomes
@@ -566,7 +561,7 @@ namespace HDRExample.Screens
                     SunBurn.RenderManager.Render();
 
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
-                    if (HDRGame.raceStyle == RaceStyle.Circuit && Position != null)
+                    if (HDRGame.raceStyle == RaceStyle.Battle && Position != null)
                     {
                         // Lines are stacked using the measured text height plus a 4-pixel gap.
                         var height = RaceInfo.MeasureString(Position).Y;
@@ -647,7 +642,7 @@ namespace HDRExample.Screens
                     SunBurn.RenderManager.Render();
 
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
-                    if (HDRGame.raceStyle == RaceStyle.Circuit && Position2 != null)
+                    if (HDRGame.raceStyle == RaceStyle.Battle && Position2 != null)
                     {
                         var height = RaceInfo.MeasureString(Position2).Y;
                         spriteBatch.DrawString(RaceInfo, Position2,

@@ -9,16 +9,12 @@ using BEPUphysics.Collidables.Events;
 using BEPUphysics.Collidables.MobileCollidables;
 using BEPUphysics.CollisionShapes.ConvexShapes;
 using BEPUphysics.CollisionRuleManagement;
-using BEPUphysics.Materials;
 using GTAttack.Core;
-using BEPUphysics.MathExtensions;
 using SynapseGaming.LightingSystem.Components;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Core;
 using Microsoft.Win32;
-using Indiefreaks.Game.Mercury;
 using Indiefreaks.Xna;
-using Indiefreaks.Xna.Input;
 
 namespace HDRExample.Vehicle
 {

@@ -5,8 +5,6 @@ using SynapseGaming.LightingSystem.Components;
 using SynapseGaming.LightingSystem.Editor;
 using Microsoft.Xna.Framework;
 using System.Runtime.Serialization;
-using GTAttack.Levels;
-using BEPUphysics.BroadPhaseEntries.Events;
 using BEPUphysics.CollisionRuleManagement;
 using GTAttack.Core;
 

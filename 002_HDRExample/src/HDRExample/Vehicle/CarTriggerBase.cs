@@ -3,8 +3,6 @@ using BEPUphysics.Collidables.Events;
 using BEPUphysics.CollisionRuleManagement;
 using BEPUphysics.NarrowPhaseSystems.Pairs;
 using BEPUPlugin.Components;
-using BEPUPlugin.VehicleController;
-using GTAttack.AI;
 using GTAttack.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;

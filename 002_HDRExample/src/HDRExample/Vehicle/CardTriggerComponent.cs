@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SunBurn.Common;
 using SynapseGaming.LightingSystem.Components;
 using SynapseGaming.LightingSystem.Effects;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Serialization;
-using SynapseGaming.LightingSystem.Utility;
-using BEPUPlugin.Content;
 using BEPUPlugin.Components;
 using BEPUphysics.Collidables;
 using BEPUphysics.Collidables.Events;
@@ -30,7 +27,7 @@ namespace HDRExample.Vehicle
         /// Static and shared by every trigger. It outlives a race until ResetDictionary is called.
         /// </summary>
         private static System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<HDRExample.Vehicle.CardTriggerComponent>> cardtriggers;
-        private HDRExample.TrackManager trackmanager;
+        private HDRExample.Vehicle.TrackManager trackmanager;
         private BEPUPlugin.Components.BEPUBoxTrigger trigger;
         public bool disable = false;
         private float timer = 0;
@@ -105,7 +102,7 @@ namespace HDRExample.Vehicle
                 // never registers or subscribes, and trigger stays null.
                 if (HDRExample.HDRGame.raceStyle != Indiefreaks.AceOnSteroids.RaceStyle.Poker)
                 {
-                    Indiefreaks.AceOnSteroids.Screens.TrackTest.Instance.peepU.SceneManager.Remove(base.ParentObject as SynapseGaming.LightingSystem.Rendering.SceneEntity);
+                    Application.SunBurn.ObjectManager.Remove(base.ParentObject as SynapseGaming.LightingSystem.Rendering.SceneEntity);
                     return;                
                 }
 

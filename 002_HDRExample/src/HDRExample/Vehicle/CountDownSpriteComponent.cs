@@ -5,7 +5,6 @@ using GTAttack.Core;
 using Microsoft.Xna.Framework;
 using GTAttack.Input;
 using Microsoft.Xna.Framework.Graphics;
-using Drivers;
 
 namespace HDRExample.Vehicle
 {

@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Editor;
 using System.Runtime.Serialization;
-using SynapseGaming.LightingSystem.Physics;
 
 namespace HDRExample.Vehicle
 {
@@ -55,6 +54,7 @@ namespace HDRExample.Vehicle
         private Plane CurrentTargetPlane;
         private Plane PreviousTargetPlane;
 
+        private float Steering, Throttle;
         private float prevThrottle = -1.0f;
 
         private Matrix I = Matrix.Identity;
@@ -433,7 +433,7 @@ namespace HDRExample.Vehicle
             if ((status == RaceTrackManager_RaceStatus.Racing) || (status == RaceTrackManager_RaceStatus.Testing) || (status == RaceTrackManager_RaceStatus.Finished))
             {
                 LaneChangeDecisionCounter++;
-                LaneChangeInterpolator += (float)gametime.ElapsedGameTime.Seconds;
+                LaneChangeInterpolator += (float)gametime.ElapsedGameTime.TotalSeconds;
             }
 
             // No throttle unless the race is running

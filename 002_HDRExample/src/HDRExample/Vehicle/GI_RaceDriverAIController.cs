@@ -1,10 +1,6 @@
-using BEPUphysics.BroadPhaseEntries.MobileCollidables;
 using BEPUphysics.Collidables;
 using BEPUphysics.Collidables.Events;
-using BEPUphysics.Constraints.SolverGroups;
 using BEPUphysics.NarrowPhaseSystems.Pairs;
-using BEPUPlugin.VehicleController;
-using GTAttack.Levels;
 using HDRExample.Vehicle;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -14,9 +10,7 @@ using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Editor;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Serialization;
-using SynapseGaming.LightingSystem.Sound;
 using GTAttack.Core;
-using GTAttack.AI;
 
 namespace HDRExample.Vehicle
 {

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Indiefreaks.AceOnSteroids;
 using BEPUphysics.Entities;
-using GTAttack.Infrastructure;
 
 namespace HDRExample.Vehicle
 {

@@ -7,19 +7,13 @@ using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Effects;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Shadows;
-using SynapseGaming.LightingSystem.Rendering.Foliage;
-using SynapseGaming.LightingSystem.Utilities;
 
-using SynapseGaming.LightingSystem.Core.DeferredRendering;
-using SynapseGaming.LightingSystem.Core.DeferredRendering.CubeTree;
-using SynapseGaming.LightingSystem.Core.DeferredRendering.ExtendedRectTree;
 
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System;
 using GTAttack.Logic;
 using HDRExample.LiveSessions.Live;
-using HDRExample.LiveSessions.Server;
 
 using SynapseGaming.LightingSystem.Components;
 using BEPUphysics;
@@ -309,7 +303,7 @@ namespace HDRExample.Vehicle
         public override GI_RaceDriverController_GearStatus GetGearStatus()
         {
 			// A disconnected car always stays in neutral, whatever the race status.
-			if(ConnectionStatus == GameConnectionStatus.Disconnected)
+			if(ConnectionStatus == GI_RaceDriverController_ConnectionStatus.Disconnected)
 				return GI_RaceDriverController_GearStatus.Neutral;
 
             switch (this.TrackManager.GetRaceStatus())

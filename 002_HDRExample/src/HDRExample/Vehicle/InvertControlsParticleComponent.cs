@@ -2,7 +2,6 @@ using BEPUphysics.Collidables;
 using BEPUphysics.Collidables.Events;
 using BEPUphysics.Collidables.MobileCollidables;
 using BEPUphysics.NarrowPhaseSystems.Pairs;
-using BEPUPlugin.VehicleController;
 using GTAttack.Core;
 using GTAttack.Particles;
 using Microsoft.Xna.Framework;

@@ -6,10 +6,8 @@ using SynapseGaming.LightingSystem.Components;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Core;
 using Microsoft.Xna.Framework;
-using BEPUPlugin.BEPUphysicsHelp;
 using GTAttack.Core;
 using BEPUPlugin.Components;
-using Drivers;
 
 namespace HDRExample.Vehicle
 {

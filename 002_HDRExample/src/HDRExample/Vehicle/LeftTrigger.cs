@@ -1,4 +1,3 @@
-using GTAttack.AI;
 
 namespace HDRExample.Vehicle
 {

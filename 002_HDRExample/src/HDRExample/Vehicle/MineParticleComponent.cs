@@ -13,7 +13,6 @@ using BEPUphysics;
 using SynapseGaming.LightingSystem.Core;
 using Microsoft.Xna.Framework;
 using BEPUVehiclePlugin;
-using HDRGame;
 
 namespace HDRExample.Vehicle
 {

@@ -104,14 +104,14 @@ namespace HDRExample.Vehicle
                 (SessionManager.GetIdentifiedPlayer(LogicalPlayerIndex.One) != null) && (!HDRGame.useSplitScreen) ||
                 (HDRGame.useSplitScreen && trackmanager.GetCompetitorInfo(ParentObject.Components.GetComponent<PlayerControl>(true).TrackManagerID).GetGameManagerID() == 0))
             {
-                if (input.Buttons.DpadRButton.IsReleased) //Not same as input.Buttons.A.IsPressed
+                if (input.Buttons.DpadRight.IsReleased) //Not same as input.Buttons.A.IsPressed
                 {
                     //Sets selected card
                     SelectedCard = (SelectedCard + 1) % 6;
 
                     HDRGame.backinggui.X = 322 + ( SelectedCard * ( HDRGame.cardsheet[0].Width + 15 ) );
                 }
-                else if (input.Buttons.DpadLButton.IsReleased)
+                else if (input.Buttons.DpadLeft.IsReleased)
                 {
                     //Sets selected card
                     if (--SelectedCard < 0)

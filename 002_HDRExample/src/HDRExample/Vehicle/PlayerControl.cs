@@ -4,8 +4,6 @@ using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Core;
 using BEPUVehiclePlugin;
 using BEPUPlugin.Components;
-using BEPUPlugin.Managers;
-using BEPUPlugin.WorldSynchronizer;
 using Microsoft.Xna.Framework;
 using Indiefreaks.AceOnSteroids;
 using GTAttack.Sessions;
@@ -357,7 +355,7 @@ namespace HDRExample.Vehicle
         {
             // Neutral when disconnected, or during DriversLost or GetReady; engaged in every other
             // state.
-            if (ConnectionStatus == RaceDriverAbstractController_ConnectionStatus.Disconnected) return GI_RaceDriverController_GearStatus.Neutral;
+            if (ConnectionStatus == GI_RaceDriverController_ConnectionStatus.Disconnected) return GI_RaceDriverController_GearStatus.Neutral;
 
             RaceTrackManager_RaceStatus currentStatus = TrackManager.GetRaceStatus();
             if (currentStatus == RaceTrackManager_RaceStatus.DriversLost || currentStatus == RaceTrackManager_RaceStatus.GetReady) return GI_RaceDriverController_GearStatus.Neutral;

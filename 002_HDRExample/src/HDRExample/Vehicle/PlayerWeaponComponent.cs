@@ -4,7 +4,6 @@ using SynapseGaming.LightingSystem.Core;
 using Microsoft.Xna.Framework;
 using BEPUphysics;
 using GTAttack.Core;
-using GTAttack.Content;
 using GTAttack.GUI;
 using GTAttack.Input;
 using Indiefreaks.AceOnSteroids;

@@ -1,10 +1,8 @@
-using BEPUphysics.BroadPhaseEntries.MobileCollidables;
 using BEPUphysics.Collidables;
 using BEPUphysics.Collidables.Events;
 using BEPUphysics.CollisionRuleManagement;
 using BEPUphysics.NarrowPhaseSystems.Pairs;
 using BEPUPlugin.Components;
-using BEPUPlugin.VehicleController;
 using GTAttack.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -13,10 +11,6 @@ using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Editor;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Serialization;
-using BEPUphysics.Constraints;
-using BEPUphysics.Constraints.SolverGroups;
-using SynapseGaming.LightingSystem.Sound;
-using GTAttack.Levels;
 using HDRExample.LiveSessions.Live;
 
 namespace HDRExample.Vehicle

@@ -17,7 +17,6 @@ using ProjectMercury;
 using ProjectMercury.Modifiers;
 using ProjectMercury.Renderers;
 using ProjectMercury.Emitters;
-using HDRGame;
 
 namespace HDRExample.Vehicle
 {

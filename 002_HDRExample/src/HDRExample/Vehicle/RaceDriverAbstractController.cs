@@ -1,21 +1,15 @@
 using System;
 using System.Linq;
-using HDRExample.Vehicle.Drivers;
 using SynapseGaming.LightingSystem.Components;
 using SynapseGaming.LightingSystem.Rendering;
 using Microsoft.Xna.Framework;
 using BEPUVehiclePlugin;
 using BEPUPlugin;
-using HDRExample.Track;
-using GTAttack.Core.Application;
 using BEPUphysics.CollisionRuleManagement;
 using BEPUphysics.BroadPhaseEntries;
 using BEPUphysics.Entities;
 using Microsoft.Xna.Framework.GamerServices;
 using SynapseGaming.LightingSystem.Core;
-using GTAttack.Core.Application.AI;
-using HDRExample.Pro;
-using Application = GTAttack.Core.Application.Application;
 using HDRExample.LiveSessions.Live;
 
 namespace HDRExample.Vehicle
@@ -32,7 +26,7 @@ namespace HDRExample.Vehicle
                 netid = value;
                 // Setting the id also registers this driver with the network manager under that
                 // id. Any position receiver on the same object is kept on the same id.
-                GTAttack.Core.Application.Application.SunBurn.GetManager<GamePlayNetworkManager>().Submit(netid, this);
+                GTAttack.Core.Application.SunBurn.GetManager<GamePlayNetworkManager>().Submit(netid, this);
                 var pc = ParentObject.Components.GetComponent<PositionReceiverComponent>(false);
                 if (pc != null)
                 {
@@ -419,7 +413,7 @@ namespace HDRExample.Vehicle
             {
                 // Track registration happens only for object managers. Setting firstUpdate here
                 // makes the next update redo target setup for the track that is now active.
-                TrackManager = GTAttack.Core.Application.Application.Instance.ActiveGameState.SunBurn.GetManager<TrackManager>();
+                TrackManager = GTAttack.Core.Application.Instance.ActiveGameState.SunBurn.GetManager<TrackManager>();
                 var b = ParentObject.Components.GetComponent<BEPUPlugin.Components.BEPUBox>();
                 firstUpdate = true;
                 this.TrackManager.AddCarHull(b.CollisionInformation.CollisionRules.Group);

@@ -418,7 +418,7 @@ namespace HDRExample.Vehicle
             RaceType = gametype;
 
             //Create new pointer array of four people
-            if (( RaceType == GameType.Quick ) || ( RaceType == GameType.Career ))
+            if (( RaceType == GameType.QuickRace ) || ( RaceType == GameType.Career ))
             {
                 Competitors = new GI_RaceTrackManager_Competitor[4];
                 Competitors[3] = new GI_RaceTrackManager_Competitor();

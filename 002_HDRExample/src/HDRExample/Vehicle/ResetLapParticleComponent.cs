@@ -1,13 +1,10 @@
 using BEPUPlugin;
 using GTAttack.Core;
 using GTAttack.Particles;
-using Indiefreaks.Xna.Components;
 using SynapseGaming.LightingSystem.Rendering;
 using BEPUphysics.Collidables;
 using BEPUphysics.Collidables.Events;
 using BEPUphysics.NarrowPhaseSystems.Pairs;
-using GTAttack.Vehicle;
-using BEPUphysics.Materials;
 using BEPUphysics.Collidables.MobileCollidables;
 
 namespace HDRExample.Vehicle

@@ -1,7 +1,5 @@
 using BEPUphysics.Collidables;
 using BEPUPlugin.Components;
-using BEPUphysics.CollisionTests;
-using GTAttack.Vehicle;
 using BEPUphysics.Collidables.Events;
 using BEPUphysics.NarrowPhaseSystems.Pairs;
 using SynapseGaming.LightingSystem.Rendering;

@@ -3,9 +3,7 @@ using System.Linq;
 using BEPUPlugin.Components;
 using Microsoft.Xna.Framework;
 using SynapseGaming.LightingSystem.Rendering;
-using Indiefreaks.AceOnSteroids.Collision;
 using SynapseGaming.LightingSystem.Components;
-using HDRExample.Collision;
 using SynapseGaming.LightingSystem.Core;
 
 namespace HDRExample.Vehicle

@@ -1,13 +1,9 @@
 using Microsoft.Xna.Framework;
 using BEPUPlugin.Components;
-using BEPUPlugin.Core;
-using BEPUVehiclePlugin.Components;
-using BEPUVehiclePlugin.Components.Wheels.Drive;
 using GTAttack.Core;
 using SynapseGaming.LightingSystem.Components;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Managers;
 using SynapseGaming.LightingSystem.Serialization;
 using SynapseGaming.LightingSystem.Rendering;
 

@@ -1,13 +1,10 @@
 using Microsoft.Xna.Framework;
-using SynapseGaming.LightingSystem.Appearance;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Editor;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Serialization;
-using SynapseGaming.LightingSystem.Core.Surfaces;
 using SynapseGaming.LightingSystem.Components;
 
-using SynapseGaming.LightingSystem.Core.Serialization;
 using GTAttack.Logic;
 
 namespace HDRExample.Vehicle

@@ -11,11 +11,9 @@ using BEPUPlugin;
 using System.Xml.Serialization;
 using BEPUVehiclePlugin;
 using SynapseGaming.LightingSystem.Rendering;
-using BEPUphysics.MathExtensions;
 using BEPUphysics.Collidables;
 using HDRExample.LiveSessions.Live;
 using Indiefreaks.AceOnSteroids;
-using HDRExample.Particles;
 #endregion
 
 namespace HDRExample.Vehicle
@@ -192,7 +190,7 @@ namespace HDRExample.Vehicle
                 properties4.controller = ControllerType.Player2;
             }
 
-            if (HDRGame.gameType == GameType.Arcade || HDRGame.gameType==GameType.Career)
+            if (HDRGame.gameType == GameType.QuickRace || HDRGame.gameType==GameType.Career)
             {
                 properties2.car = CarType.Atilog;
                 properties2.controller = ControllerType.AI;
@@ -607,9 +605,9 @@ namespace HDRExample.Vehicle
 
 			competitor.CurrentLap++;
 
-			// Finishing by laps applies only to Arcade style. A car passes the line LapCount+1
+			// Finishing by laps applies only to Battle style. A car passes the line LapCount+1
 			// times to finish, since the first crossing moves the lap from 0 to 1.
-			if ((HDRGame.raceStyle) == RaceStyle.Arcade && competitor.CurrentLap > LapCount && competitor.FinalPosition == 0)
+			if ((HDRGame.raceStyle) == RaceStyle.Battle && competitor.CurrentLap > LapCount && competitor.FinalPosition == 0)
 			{
 
 				competitor.FinalPosition = competitor.CurrentPosition;
@@ -694,7 +692,7 @@ namespace HDRExample.Vehicle
 		{
 			int i;
 
-            if ((HDRGame.raceStyle )== RaceStyle.Arcade)
+            if ((HDRGame.raceStyle )== RaceStyle.Battle)
             {
 			    foreach( GI_RaceTrackManager_Competitor competitor in Competitors )
 			    {
@@ -774,7 +772,7 @@ namespace HDRExample.Vehicle
             }
             else
             {
-                // Non-arcade styles rank only by EliminationPoints, highest first. Lap distance
+                // Non-battle styles rank only by EliminationPoints, highest first. Lap distance
                 // plays no part in their results.
                 Competitors.Sort( ( c1, c2 ) => { return c2.EliminationPoints.CompareTo(c1.EliminationPoints ); } );
 
@@ -1221,7 +1219,7 @@ namespace HDRExample.Vehicle
 					GI_RaceTrackManager_Competitor competitor = Competitors[i];
 
 
-					if (competitor.Controller != null && competitor.Controller.GetConnectionStatus()!=ConnectionStatus.notconnected )
+					if (competitor.Controller != null && competitor.Controller.GetConnectionStatus()!=GI_RaceDriverController_ConnectionStatus.Disconnected )
 					{
                         
                         if (competitor.FinalPosition > 0)

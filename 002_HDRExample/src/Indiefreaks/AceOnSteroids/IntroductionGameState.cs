@@ -2,7 +2,6 @@ using HDRExample;
 using Microsoft.Xna.Framework;
 using GTAttack.Core;
 using GTAttack.Rendering;
-using GTAttack.Screens;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;
 
@@ -55,7 +54,7 @@ namespace Indiefreaks.AceOnSteroids
 
             // Once the splash finishes, the content manager used for it is unloaded and the flag
             // flips so the next state loads into the other manager.
-            if (SplashScreen.DisplayComplete)
+            if (SplashScreenGameComponent.DisplayComplete)
             {
                 (HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2).Unload();
                 HDRGame.Use1 = !HDRGame.Use1;

@@ -1,8 +1,6 @@
 using System;
-using BEPUphysics.Constraints;
 using GTAttack;
 using GTAttack.Core;
-using GTAttack.Geometry;
 using GTAttack.GUI;
 using GTAttack.Input;
 using GTAttack.Logic;
@@ -11,8 +9,6 @@ using GTAttack.Storage;
 
 using HDRExample;
 using Indiefreaks.AceOnSteroids.Layers;
-using Indiefreaks.AceOnSteroids.UI.Headers;
-using Indiefreaks.Xna.Extensions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

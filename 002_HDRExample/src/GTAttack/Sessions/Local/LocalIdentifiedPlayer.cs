@@ -1,14 +1,9 @@
 using System;
-using GTAttack.Extensions;
 using GTAttack.Input;
-using GTAttack.Sessions.Multiplayer;
 using Indiefreaks.Xna;
-using Indiefreaks.Xna.Input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Editor.Input;
-using Indiefreaks.Xna.GameComponent;
 
 namespace GTAttack.Sessions.Local
 {

@@ -14,7 +14,6 @@ using GTAttack.Core;
 using HDRExample.Screens;
 using HDRExample.Vehicle;
 using GTAttack.Sessions.Live;
-using HDRExample.LiveSessions.Dummy;
 
 namespace HDRExample.LiveSessions.Live
 {

@@ -1,6 +1,4 @@
 using Microsoft.Xna.Framework;
-using GTAttack.Controllers;
-using GTAttack.Controllers.Pointers;
 using GTAttack.GUI;
 using GTAttack.Logic;
 using GTAttack.Sessions;

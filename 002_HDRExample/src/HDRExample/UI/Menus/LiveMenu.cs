@@ -4,15 +4,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
-using GTAttack.Animations;
 using GTAttack.Core;
 using GTAttack.Input;
 using GTAttack.Sessions;
 using GTAttack.GUI;
-using GTAttack.Tasks;
 using Indiefreaks.AceOnSteroids.UI;
 using GTAttack.Logic;
-using Indiefreaks.AceOnSteroids.GeneralLibrary;
 using GTAttack.Sessions.Live;
 
 namespace HDRExample.UI.Menus

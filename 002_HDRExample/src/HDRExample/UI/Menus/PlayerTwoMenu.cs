@@ -6,14 +6,9 @@ using Microsoft.Xna.Framework.Graphics;
 using GTAttack.Logic;
 using HDRExample.LiveSessions.Live;
 using HDRExample.UI;
-using HDRExample.UI.GameSelect;
-using GTAttack.Core.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
-using GTAttack.HDR;
 using HDRExample.Vehicle;
-using HDRExample.LiveSessions.Server;
-using GTAttack.CameraSystem;
 
 namespace HDRExample.UI.Menus
 {

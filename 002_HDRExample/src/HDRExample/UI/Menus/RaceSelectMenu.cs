@@ -4,9 +4,7 @@ using GTAttack.GUI;
 using Microsoft.Xna.Framework.Graphics;
 using GTAttack.Logic;
 using GTAttack.Sessions;
-using GTAttack.Devices;
 using HDRExample.Screens;
-using Indiefreaks.Xna.InputDeviceManager;
 
 namespace HDRExample.UI.Menus
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Content;
 using GTAttack.Core;
 
 using GTAttack.Sessions;
-using GTAttack.Events;
 
 using Microsoft.Xna.Framework;
 using GTAttack.Logic;

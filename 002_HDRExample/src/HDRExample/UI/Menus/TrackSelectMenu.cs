@@ -4,7 +4,6 @@ using GTAttack.Sessions;
 using Indiefreaks.AceOnSteroids;
 using Indiefreaks.AceOnSteroids.UI;
 using Microsoft.Xna.Framework;
-using HDRExample.Core;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace HDRExample.UI.Menus

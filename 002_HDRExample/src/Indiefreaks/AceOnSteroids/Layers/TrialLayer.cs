@@ -2,7 +2,6 @@ using System;
 using GTAttack.Core;
 using GTAttack.Rendering;
 using GTAttack.GUI;
-using GTAttack.Diagnostics;
 using Indiefreaks.AceOnSteroids.UI.Menus;
 using Microsoft.Xna.Framework.Content;
 

@@ -1,4 +1,3 @@
-using Indiefreaks.Xna.AudioPlugin;
 using GTAttack.Core;
 using GTAttack.GUI;
 using Microsoft.Xna.Framework;

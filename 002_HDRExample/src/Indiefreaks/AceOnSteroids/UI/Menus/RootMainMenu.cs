@@ -1,19 +1,7 @@
 using System;
-using Indiefreaks.AceOnSteroids.GameScreens;
-using Indiefreaks.AceOnSteroids.Race;
-using Indiefreaks.AceOnSteroids.Tutorial;
-using Indiefreaks.AceOnSteroids.UI.Menus.GameModes;
-using Indiefreaks.AceOnSteroids.UI.Menus.Single;
-using Indiefreaks.AceOnSteroids.UI.MessageBoxes;
-using Indiefreaks.AceOnSteroids.GameLogic.Xbox.Live.Menus;
-using Indiefreaks.Xna.CorePlugin;
-using Indiefreaks.Xna.InputManagementPlugin;
-using Indiefreaks.Xna.SplitScreenPlugin;
-using Indiefreaks.Xna.ProfilePlugin;
 using BEPUphysics;
 using GTAttack.Core;
 using GTAttack.GUI;
-using GTAttack.Modding;
 using GTAttack.Sessions;
 using GTAttack.Sessions.Local;
 using GTAttack.Logic;
@@ -25,7 +13,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using SynapseGaming.LightingSystem.Rendering;
-using SynapseGaming.LightingSystem.Scene_Graph;
 
 namespace Indiefreaks.AceOnSteroids.UI.Menus
 {

@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using GTAttack.Core;
 using GTAttack.GUI;
-using GTAttack.GUI.Transitions.OnScreen;
-using GTAttack.GUI.Transitions.OffScreen;
 using GTAttack.Logic;
 using GTAttack.Sessions;
 using GTAttack.Sessions.Live;
