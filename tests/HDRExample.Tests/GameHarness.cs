@@ -194,6 +194,23 @@ namespace HDRExample.Tests
             WaitUntil(() => GTAttack.Core.Application.GameState?.GetType().Name == name, seconds, name);
         }
 
+        /// <summary>
+        /// Brings the game to the root of the main menu with player one identified: from the title
+        /// it presses Start; from a menu state that skips the title it waits for the menu.
+        /// </summary>
+        public void ToMainMenu()
+        {
+            WaitForState("MainMenuGameState", 30);
+            WaitUntil(() => VisibleTexts().Contains("QUICK RACE") || Field<Indiefreaks.AceOnSteroids.Layers.PressStartLayer>(
+                GTAttack.Core.Application.GameState, "_pressStartLayer").Alpha == 1, 20, "the title or the menu");
+            if (!VisibleTexts().Contains("QUICK RACE"))
+            {
+                Frames(5);
+                Press(Start);
+            }
+            WaitUntil(() => VisibleTexts().Contains("QUICK RACE"), 10, "the main menu");
+        }
+
         /// <summary> The texts of every visible label and button of the visible screens the GUI holds. </summary>
         public List<string> VisibleTexts()
         {

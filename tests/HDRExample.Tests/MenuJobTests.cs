@@ -29,11 +29,7 @@ namespace HDRExample.Tests
         [Fact, Order(20)]
         public void J2_StartIdentifiesPlayerOneAndShowsTheMenu()
         {
-            _game.WaitUntil(() => GameHarness.Field<Indiefreaks.AceOnSteroids.Layers.PressStartLayer>(
-                GTAttack.Core.Application.GameState, "_pressStartLayer").Alpha == 1, 20, "PRESS START faded in");
-            _game.Frames(5);
-            _game.Press(GameHarness.Start);
-            _game.WaitUntil(() => _game.VisibleTexts().Contains("QUICK RACE"), 10, "the main menu");
+            _game.ToMainMenu();
             Assert.NotNull(_game.Get(() => SessionManager.GetIdentifiedPlayer(LogicalPlayerIndex.One)));
             Assert.Equal(new[] { "QUICK RACE", "SPLITSCREEN", "CAREER", "ONLINE", "CONTROLS", "FULL GAME", "HOW TO PLAY", "EXIT" },
                 _game.VisibleTexts().FindAll(t => t == t.ToUpperInvariant() && t != "NOT IN DEMO"));
