@@ -144,9 +144,9 @@ namespace HDRExample
 
         public void PlayMainThemeSong()
         {
-            // Returns early while a song is active, so calling this again from a menu does not
+            // Returns early while a song plays, so calling this again from a menu does not
             // restart the theme from the beginning.
-            if (MediaPlayer.Queue.ActiveSong != null) return;
+            if (MediaPlayer.State == MediaState.Playing) return;
             MediaPlayer.IsRepeating = true;
             MainMenuSong = MenuSongContent.Load<Song>("Music/MainMenuSong");
             MediaPlayer.Play(MainMenuSong);

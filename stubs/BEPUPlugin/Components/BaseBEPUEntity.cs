@@ -13,8 +13,8 @@ namespace BEPUPlugin.Components
     /// <summary>
     /// Owns an entity. When the scene object's World is changed from outside, the entity is moved
     /// there before the next step; after a step, a dynamic entity moves its scene object (a
-    /// kinematic one only follows it). The entity's centre sits at _CenterOffset from the scene
-    /// object's origin.
+    /// kinematic one only follows it) unless the scene object was moved during the step. The
+    /// entity's centre sits at _CenterOffset from the scene object's origin.
     /// </summary>
     public abstract class BaseBEPUEntity : BaseBEPUComponent
     {
@@ -83,12 +83,15 @@ namespace BEPUPlugin.Components
         }
 
         /// <summary>
-        /// The entity is placed at its scene object straight away.
+        /// The entity is placed at its scene object straight away, at rest like a new entity (a
+        /// pooled car submitted again does not keep its last race's speed).
         /// </summary>
         protected override void OnSubmitPhysicsEntity()
         {
             _syncedWorld = null;
             SyncToPhysicsEntity();
+            PhysicsEntity.LinearVelocity = Vector3.Zero;
+            PhysicsEntity.AngularVelocity = Vector3.Zero;
             base.OnSubmitPhysicsEntity();
         }
 
@@ -115,7 +118,9 @@ namespace BEPUPlugin.Components
 
         protected override void SyncToParentObject()
         {
-            if (ParentObject == null || !PhysicsEntity.IsDynamic)
+            // A scene object moved during the step (e.g. by a collision handler) keeps that place;
+            // the next step moves the entity there.
+            if (ParentObject == null || !PhysicsEntity.IsDynamic || ParentObject.World != _syncedWorld)
                 return;
             Quaternion rotation = PhysicsEntity.Orientation;
             ParentObject.World = Matrix.CreateScale(_scale) * Matrix.CreateFromQuaternion(rotation)

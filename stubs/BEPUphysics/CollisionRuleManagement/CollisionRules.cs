@@ -7,9 +7,12 @@ namespace BEPUphysics.CollisionRuleManagement
     /// </summary>
     public class CollisionRules
     {
+        // Every collidable is in a group: one shared group until it is given its own.
+        private static readonly CollisionGroup DefaultGroup = new CollisionGroup();
+
         /// <summary>
-        /// The group whose pair rules apply to this collidable; null for none.
+        /// The group whose pair rules apply to this collidable.
         /// </summary>
-        public CollisionGroup Group { get; set; }
+        public CollisionGroup Group { get; set; } = DefaultGroup;
     }
 }

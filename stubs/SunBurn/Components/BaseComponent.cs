@@ -3,6 +3,8 @@
 // OnInitialize when added to an object, OnSubmittedToManager when the object is submitted to the
 // object manager, OnUpdate once per update while submitted, OnRemovedFromManager and
 // OnRemovedFromParentObject on the way out. The virtuals do nothing here.
+using System;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;
@@ -54,12 +56,22 @@ namespace SynapseGaming.LightingSystem.Components
         }
 
         /// <summary>
-        /// A field-by-field copy belonging to no object; reference fields stay shared until the
-        /// copy's OnAddedToParentObject or OnInitialize replaces them.
+        /// A copy belonging to no object: made by the type's own constructor, then given this
+        /// component's field values. Objects the constructor makes (a list, a trigger component)
+        /// stay the copy's own, so copies of one template never share them; other references are
+        /// shared until the copy's OnAddedToParentObject or OnInitialize replaces them.
         /// </summary>
         IComponent IComponent.CloneComponent()
         {
-            BaseComponent<T> copy = (BaseComponent<T>)MemberwiseClone();
+            BaseComponent<T> copy = (BaseComponent<T>)Activator.CreateInstance(GetType(), true);
+            for (Type type = GetType(); type != typeof(object); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.FieldType.IsValueType || field.FieldType == typeof(string) || field.GetValue(copy) == null)
+                        field.SetValue(copy, field.GetValue(this));
+                }
+            }
             copy.ParentObject = default(T);
             return copy;
         }

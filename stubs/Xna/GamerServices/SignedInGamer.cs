@@ -1,6 +1,7 @@
 // Stand-in for XNA's SignedInGamer (Microsoft.Xna.Framework.GamerServices): local profiles on this
 // machine. One profile, "Player One", is signed in on PlayerIndex.One from the start; SignIn and
-// SignOut (stand-in calls for tests) change who is signed in and raise SignedIn / SignedOut.
+// SignOut (stand-in calls for tests) change who is signed in and raise SignedIn / SignedOut;
+// OnAnotherMachine gives a profile of another machine for a test's own NetworkSession.
 using System;
 using System.Collections.Generic;
 
@@ -35,6 +36,15 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             PlayerIndex = playerIndex;
             Privileges = new GamerPrivileges();
+        }
+
+        /// <summary>
+        /// Stand-in call for tests: a profile signed in on another machine, to play that machine's
+        /// NetworkSession inside this process. It is not in SignedInGamers and raises no event.
+        /// </summary>
+        public static SignedInGamer OnAnotherMachine(string gamertag)
+        {
+            return new SignedInGamer(PlayerIndex.One, gamertag);
         }
 
         /// <summary>

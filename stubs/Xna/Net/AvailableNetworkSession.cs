@@ -1,11 +1,17 @@
 // Stand-in for XNA's AvailableNetworkSession (Microsoft.Xna.Framework.Net): a session found by
 // NetworkSession.Find, as it was when found.
+using System.Collections.Generic;
+using Microsoft.Xna.Framework.GamerServices;
+
 namespace Microsoft.Xna.Framework.Net
 {
     public class AvailableNetworkSession
     {
         internal HostedSession Hosted { get; private set; }
-        internal int MaxLocalGamers { get; private set; }
+        /// <summary>
+        /// The profiles the search was for; joining plays them.
+        /// </summary>
+        internal IList<SignedInGamer> LocalGamers { get; private set; }
 
         public int CurrentGamerCount { get; private set; }
         public string HostGamertag { get; private set; }
@@ -14,10 +20,10 @@ namespace Microsoft.Xna.Framework.Net
         public NetworkSessionProperties SessionProperties { get; private set; }
         public QualityOfService QualityOfService { get; private set; }
 
-        internal AvailableNetworkSession(HostedSession hosted, int maxLocalGamers)
+        internal AvailableNetworkSession(HostedSession hosted, IList<SignedInGamer> localGamers)
         {
             Hosted = hosted;
-            MaxLocalGamers = maxLocalGamers;
+            LocalGamers = localGamers;
             CurrentGamerCount = hosted.GamerCount;
             HostGamertag = hosted.Host.LocalGamers[0].Gamertag;
             OpenPrivateGamerSlots = hosted.PrivateGamerSlots;

@@ -68,10 +68,10 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// Takes part in the session with the first signed-in profiles as local gamers; every gamer
-        /// already there and every new one is announced (GamerJoined) at the next Update.
+        /// Takes part in the session with the profiles as local gamers; every gamer already there
+        /// and every new one is announced (GamerJoined) at the next Update.
         /// </summary>
-        private NetworkSession(HostedSession hosted, int maxLocalGamers)
+        private NetworkSession(HostedSession hosted, IEnumerable<SignedInGamer> localGamers)
         {
             _hosted = hosted;
             AllGamers = new GamerCollection<NetworkGamer>(_allGamers);
@@ -85,7 +85,7 @@ namespace Microsoft.Xna.Framework.Net
                     AddGamer(new NetworkGamer(this, gamer));
                 }
             }
-            foreach (SignedInGamer signedInGamer in SignedInGamer.SignedInGamers.Take(maxLocalGamers))
+            foreach (SignedInGamer signedInGamer in localGamers)
             {
                 LocalNetworkGamer gamer = new LocalNetworkGamer(this, hosted.NextId(), signedInGamer);
                 _localGamers.Add(gamer);
@@ -99,29 +99,46 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// Hosts a new session.
+        /// Hosts a new session with the first signed-in profiles as local gamers.
         /// </summary>
         public static NetworkSession Create(NetworkSessionType sessionType, int maxLocalGamers, int maxGamers, int privateGamerSlots, NetworkSessionProperties sessionProperties)
         {
+            return Create(sessionType, SignedInGamer.SignedInGamers.Take(maxLocalGamers), maxGamers, privateGamerSlots, sessionProperties);
+        }
+
+        /// <summary>
+        /// Hosts a new session with the profiles as local gamers.
+        /// </summary>
+        public static NetworkSession Create(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers, int maxGamers, int privateGamerSlots, NetworkSessionProperties sessionProperties)
+        {
             HostedSession hosted = new HostedSession(sessionType, maxGamers, privateGamerSlots, sessionProperties ?? new NetworkSessionProperties());
-            NetworkSession session = new NetworkSession(hosted, maxLocalGamers);
+            NetworkSession session = new NetworkSession(hosted, localGamers);
             hosted.Host = session;
             HostedSession.Open.Add(hosted);
             return session;
         }
 
         /// <summary>
-        /// Lists the sessions of the type, still in their lobby, with room for maxLocalGamers
-        /// and whose properties match every property the search sets.
+        /// Lists the sessions the first signed-in profiles (up to maxLocalGamers) may join.
         /// </summary>
         public static AvailableNetworkSessionCollection Find(NetworkSessionType sessionType, int maxLocalGamers, NetworkSessionProperties searchProperties)
         {
+            return Find(sessionType, SignedInGamer.SignedInGamers.Take(maxLocalGamers), searchProperties);
+        }
+
+        /// <summary>
+        /// Lists the sessions of the type, still in their lobby, with room for the profiles and
+        /// whose properties match every property the search sets; joining one plays the profiles.
+        /// </summary>
+        public static AvailableNetworkSessionCollection Find(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers, NetworkSessionProperties searchProperties)
+        {
+            List<SignedInGamer> gamers = localGamers.ToList();
             List<AvailableNetworkSession> found = new List<AvailableNetworkSession>();
             foreach (HostedSession hosted in HostedSession.Open)
             {
-                AvailableNetworkSession available = new AvailableNetworkSession(hosted, maxLocalGamers);
+                AvailableNetworkSession available = new AvailableNetworkSession(hosted, gamers);
                 if (hosted.SessionType == sessionType && hosted.State == NetworkSessionState.Lobby &&
-                    available.OpenPublicGamerSlots >= maxLocalGamers && hosted.Matches(searchProperties))
+                    available.OpenPublicGamerSlots >= gamers.Count && hosted.Matches(searchProperties))
                 {
                     found.Add(available);
                 }
@@ -134,7 +151,7 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         public static NetworkSession Join(AvailableNetworkSession availableSession)
         {
-            return new NetworkSession(availableSession.Hosted, availableSession.MaxLocalGamers);
+            return new NetworkSession(availableSession.Hosted, availableSession.LocalGamers);
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace HDRExample.Screens
         /// <summary>
         /// Maps a network gamer Id to that gamer's car. Update indexes this for every gamer in the
         /// session, so each gamer needs an entry before the next frame. The constructor adds the
-        /// local gamer and OnGamerJoined adds the rest.
+        /// gamers already in the session and OnGamerJoined adds the ones who join later.
         /// </summary>
         Dictionary<int, CarType> carlist;
         /// <summary>
@@ -101,9 +101,10 @@ namespace HDRExample.Screens
             LobbyInstance = this;
             writer = new PacketWriter();
             carlist = new Dictionary<int, CarType>();
-            // The local gamer starts on the default car, so the carlist lookup in Update succeeds
-            // from the first frame.
-            carlist.Add(LiveSessionManager._networkSession.LocalGamers[0].Id, CarType.Enzo); //default
+            // Every gamer already in the session starts on the default car, so the carlist lookup in
+            // Update succeeds from the first frame; their GamerJoined came before this lobby existed.
+            foreach (NetworkGamer gamer in LiveSessionManager._networkSession.AllGamers)
+                carlist.Add(gamer.Id, CarType.Enzo); //default
             HDRGame.Car = CarType.Enzo;
 
             carnames = new string[6] {
@@ -507,8 +508,8 @@ namespace HDRExample.Screens
                 else if (input.Buttons.DpadRight.IsReleased)
                 {
                     // The car can change only while not ready, so a ready gamer's choice stays
-                    // fixed.
-                    if (LiveSessionManager._networkSession.LocalGamers.Count > 0 && !LiveSessionManager._networkSession.LocalGamers[0].IsReady)
+                    // fixed, and not while race select takes left/right for its own values.
+                    if (LiveSessionManager._networkSession.LocalGamers.Count > 0 && !LiveSessionManager._networkSession.LocalGamers[0].IsReady && !israceselectshowing)
                     {
                         carcounter++;
                         // Wraps across the six cars: 5 + 1 becomes 0. D-pad left wraps 0 to 5.
@@ -526,7 +527,7 @@ namespace HDRExample.Screens
                 }
                 else if (input.Buttons.DpadLeft.IsReleased)
                 {
-                    if (LiveSessionManager._networkSession.LocalGamers.Count > 0 && !LiveSessionManager._networkSession.LocalGamers[0].IsReady)
+                    if (LiveSessionManager._networkSession.LocalGamers.Count > 0 && !LiveSessionManager._networkSession.LocalGamers[0].IsReady && !israceselectshowing)
                     {
                         carcounter--;
                         if (carcounter < 0)

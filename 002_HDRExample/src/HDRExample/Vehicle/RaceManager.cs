@@ -379,6 +379,12 @@ namespace HDRExample.Vehicle
             // track of the cup.
             ResetCompetitors();
 
+            // SavedPoints is what CONTINUE loads back into the competitors.
+            for (int i = 0; i < SavedPoints.Length; i++)
+            {
+                SavedPoints[i] = Competitors[i].Points;
+            }
+
             // Progress is saved after every career race, not only at cup end.
             OwnerSceneInterface.GetManager<HDRExample.Storage.SaveManager>(true).SaveGame();                      
         }

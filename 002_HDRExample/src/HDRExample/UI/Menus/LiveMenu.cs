@@ -205,11 +205,11 @@ namespace HDRExample.UI.Menus
         }
         private void OnSessionsFound(object sender, SessionsFoundEventArgs e)
         {
+            // Detached on every answer, so the next JOIN does not add a second handler that would
+            // join the session twice.
+            Application.SunBurn.GetManager<ISessionManager>(true).SessionsFound -= OnSessionsFound;
             if (e.SessionsFound.Count > 0)
             {
-                // The handler is detached only once a session is found.
-                Application.SunBurn.GetManager<ISessionManager>(true).SessionsFound -= OnSessionsFound;
-
                 HDRGame.raceStyle = Indiefreaks.AceOnSteroids.RaceStyle.Battle;
                 HDRGame.gameType = Indiefreaks.AceOnSteroids.GameType.Live;
                 // The current SunBurn scene is cleared before joining. The first session in the

@@ -53,13 +53,13 @@ namespace Indiefreaks.AceOnSteroids.UI.Menus
         #region events
 
         /// <summary>
-        /// The finalizer unhooks the same handlers, repeating the Live check because
-        /// _tryAgainButton is null in Live games.
+        /// The finalizer unhooks the same handlers. _tryAgainButton is null when the menu was
+        /// built for a Live game; gameType may have changed since, so the button itself is tested.
         /// </summary>
         ~GamePauseMenu()
         {
             _continueButton.Clicked -= new EventHandler(OnContinueButtonClicked);
-            if (HDRExample.HDRGame.gameType != GameType.Live)
+            if (_tryAgainButton != null)
             {
                 _tryAgainButton.Clicked -= new EventHandler(OnTryAgainButtonClicked);
             }
