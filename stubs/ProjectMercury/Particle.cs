@@ -1,7 +1,4 @@
-// Stand-in for a ProjectMercury particle (ProjectMercury): where it was released and how long it
-// has lived.
-using Microsoft.Xna.Framework;
-
+// Stand-in for a ProjectMercury particle (ProjectMercury): how long it has lived.
 namespace ProjectMercury
 {
     /// <summary>
@@ -9,7 +6,6 @@ namespace ProjectMercury
     /// </summary>
     internal struct Particle
     {
-        public Vector3 Position;
         public float Age;
     }
 }

@@ -15,22 +15,6 @@ namespace ProjectMercury
         /// </summary>
         public EmitterCollection Emitters { get; private set; }
 
-        /// <summary>
-        /// The number of live particles over all emitters.
-        /// </summary>
-        public int ActiveParticlesCount
-        {
-            get
-            {
-                int count = 0;
-                foreach (Emitter emitter in Emitters)
-                {
-                    count += emitter.ActiveParticlesCount;
-                }
-                return count;
-            }
-        }
-
         public ParticleEffect()
         {
             Emitters = new EmitterCollection();

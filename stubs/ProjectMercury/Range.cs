@@ -1,18 +1,14 @@
-// Stand-in for ProjectMercury's Range (ProjectMercury): a closed range of floats.
+// Stand-in for ProjectMercury's Range (ProjectMercury): a range of floats given as a setting.
+// Nothing reads its bounds, so it keeps none.
 namespace ProjectMercury
 {
     /// <summary>
-    /// A range from Minimum to Maximum.
+    /// A range from minimum to maximum.
     /// </summary>
     public struct Range
     {
-        public float Minimum;
-        public float Maximum;
-
         public Range(float minimum, float maximum)
         {
-            Minimum = minimum;
-            Maximum = maximum;
         }
 
         /// <summary>

@@ -24,7 +24,6 @@ namespace BEPUPlugin.Components
             StaticMesh mesh = new StaticMesh(Bounds());
             mesh.CollisionRules.Group = new CollisionGroup();
             mesh.ParentComponent = this;
-            mesh.Tag = this;
             mesh.Events.InitialCollisionDetected += OnMeshCollisionDetected;
             return mesh;
         }

@@ -75,7 +75,6 @@ namespace BEPUPlugin.Components
         {
             Entity entity = CreateEntity();
             entity.IsDynamic = _isDynamic;
-            entity.Tag = this;
             entity.CollisionInformation.ParentComponent = this;
             entity.CollisionInformation.Events.InitialCollisionDetected += OnEntityCollisionDetected;
             _syncedWorld = null;

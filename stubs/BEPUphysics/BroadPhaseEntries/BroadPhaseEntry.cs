@@ -32,8 +32,6 @@ namespace BEPUphysics.BroadPhaseEntries
         /// </summary>
         public object ParentComponent { get; set; }
 
-        public object Tag { get; set; }
-
         /// <summary>
         /// The world-space box used to find overlapping pairs.
         /// </summary>

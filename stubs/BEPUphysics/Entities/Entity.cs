@@ -51,8 +51,6 @@ namespace BEPUphysics.Entities
 
         public bool IsDynamic { get; set; }
 
-        public object Tag { get; set; }
-
         public EntityCollidable CollisionInformation { get; private set; }
 
         /// <summary>

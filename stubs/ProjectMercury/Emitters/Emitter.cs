@@ -46,14 +46,6 @@ namespace ProjectMercury.Emitters
         public EmitterBlendMode BlendMode { get; set; }
         public ModifierCollection Modifiers { get; private set; }
 
-        /// <summary>
-        /// The number of live particles.
-        /// </summary>
-        public int ActiveParticlesCount
-        {
-            get { return _particles.Count; }
-        }
-
         protected Emitter()
         {
             Modifiers = new ModifierCollection();
@@ -72,7 +64,7 @@ namespace ProjectMercury.Emitters
             int count = System.Math.Min(ReleaseQuantity, Budget - _particles.Count);
             for (int i = 0; i < count; i++)
             {
-                _particles.Add(new Particle { Position = position, Age = 0f });
+                _particles.Add(new Particle { Age = 0f });
             }
         }
 

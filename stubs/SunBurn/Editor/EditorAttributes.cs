@@ -1,6 +1,6 @@
 // Stand-in for SunBurn's editor attributes (SynapseGaming.LightingSystem.Editor): they mark how the
-// scene editor shows an object or property. The editor shows nothing, so they only carry their
-// settings.
+// scene editor shows an object or property. The editor shows nothing, so they keep only the settings
+// the game sets by name.
 using System;
 
 namespace SynapseGaming.LightingSystem.Editor
@@ -30,10 +30,7 @@ namespace SynapseGaming.LightingSystem.Editor
     {
         public EditorPropertyAttribute(bool visible)
         {
-            Visible = visible;
         }
-
-        public bool Visible { get; private set; }
 
         public string Description { get; set; }
 
@@ -52,18 +49,6 @@ namespace SynapseGaming.LightingSystem.Editor
     {
         public EditorNumberPadOptionsAttribute(int decimalplaces, double min, double max, double step)
         {
-            DecimalPlaces = decimalplaces;
-            Min = min;
-            Max = max;
-            Step = step;
         }
-
-        public int DecimalPlaces { get; private set; }
-
-        public double Min { get; private set; }
-
-        public double Max { get; private set; }
-
-        public double Step { get; private set; }
     }
 }

@@ -26,11 +26,6 @@ namespace SynapseGaming.LightingSystem.Rendering
             get { return _components; }
         }
 
-        public int Count
-        {
-            get { return _components.Count; }
-        }
-
         public void Add(IComponent component)
         {
             _components.Add(component);

@@ -12,11 +12,6 @@ namespace Microsoft.Xna.Framework.Net
         private readonly Queue<(byte[] Data, LocalNetworkGamer Sender)> _received = new Queue<(byte[], LocalNetworkGamer)>();
 
         /// <summary>
-        /// The signed-in profile playing as this gamer.
-        /// </summary>
-        public SignedInGamer SignedInGamer { get; private set; }
-
-        /// <summary>
         /// True while a received packet waits to be read.
         /// </summary>
         public bool IsDataAvailable
@@ -27,7 +22,6 @@ namespace Microsoft.Xna.Framework.Net
         internal LocalNetworkGamer(NetworkSession session, byte id, SignedInGamer signedInGamer)
             : base(session, id, signedInGamer.Gamertag)
         {
-            SignedInGamer = signedInGamer;
         }
 
         /// <summary>

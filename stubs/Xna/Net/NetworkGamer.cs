@@ -34,14 +34,6 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// True for the host's gamer.
-        /// </summary>
-        public bool IsHost
-        {
-            get { return Session.Host == this; }
-        }
-
-        /// <summary>
         /// Whether the gamer is ready to start; every view sees the same value.
         /// </summary>
         public bool IsReady

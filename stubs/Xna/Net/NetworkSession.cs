@@ -20,8 +20,6 @@ namespace Microsoft.Xna.Framework.Net
         public event EventHandler<GamerJoinedEventArgs> GamerJoined;
         public event EventHandler<GamerLeftEventArgs> GamerLeft;
         public event EventHandler<GameStartedEventArgs> GameStarted;
-        public event EventHandler<GameEndedEventArgs> GameEnded;
-        public event EventHandler<NetworkSessionEndedEventArgs> SessionEnded;
 
         /// <summary>
         /// Every gamer of the session, in the order they joined.
@@ -186,25 +184,8 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// Moves the session back to its lobby with nobody ready; every NetworkSession gets
-        /// GameEnded.
-        /// </summary>
-        public void EndGame()
-        {
-            _hosted.State = NetworkSessionState.Lobby;
-            foreach (NetworkSession member in _hosted.Members)
-            {
-                foreach (LocalNetworkGamer gamer in member._localGamers)
-                {
-                    gamer.IsReady = false;
-                }
-                member._pendingEvents.Add(() => member.GameEnded?.Invoke(member, new GameEndedEventArgs()));
-            }
-        }
-
-        /// <summary>
         /// Leaves the session: the others get GamerLeft for its gamers; when the host leaves, the
-        /// session ends and the others also get SessionEnded.
+        /// session ends.
         /// </summary>
         public void Dispose()
         {
@@ -223,10 +204,6 @@ namespace Microsoft.Xna.Framework.Net
                     member._allGamers.Remove(gamer);
                     member._remoteGamers.Remove(gamer);
                     member._pendingEvents.Add(() => member.GamerLeft?.Invoke(member, new GamerLeftEventArgs(gamer)));
-                }
-                if (hostLeft)
-                {
-                    member._pendingEvents.Add(() => member.SessionEnded?.Invoke(member, new NetworkSessionEndedEventArgs(NetworkSessionEndReason.HostEndedSession)));
                 }
             }
 

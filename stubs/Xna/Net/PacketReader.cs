@@ -19,15 +19,6 @@ namespace Microsoft.Xna.Framework.Net
             get { return (int)BaseStream.Length; }
         }
 
-        /// <summary>
-        /// Where the next read starts.
-        /// </summary>
-        public int Position
-        {
-            get { return (int)BaseStream.Position; }
-            set { BaseStream.Position = value; }
-        }
-
         public Vector3 ReadVector3()
         {
             return new Vector3(ReadSingle(), ReadSingle(), ReadSingle());

@@ -6,11 +6,6 @@ namespace Microsoft.Xna.Framework.Net
 {
     public class QualityOfService
     {
-        public bool IsAvailable
-        {
-            get { return true; }
-        }
-
         public TimeSpan AverageRoundtripTime
         {
             get { return TimeSpan.Zero; }

@@ -9,14 +9,8 @@ namespace Microsoft.Xna.Framework.Storage
     {
         private readonly string _root;
 
-        public string DisplayName { get; private set; }
-        public StorageDevice StorageDevice { get; private set; }
-        public bool IsDisposed { get; private set; }
-
-        internal StorageContainer(StorageDevice device, string displayName, string root)
+        internal StorageContainer(string root)
         {
-            StorageDevice = device;
-            DisplayName = displayName;
             _root = root;
         }
 
@@ -35,35 +29,8 @@ namespace Microsoft.Xna.Framework.Storage
             return File.Create(Path.Combine(_root, file));
         }
 
-        public void DeleteFile(string file)
-        {
-            File.Delete(Path.Combine(_root, file));
-        }
-
-        /// <summary>
-        /// The names of the container's files.
-        /// </summary>
-        public string[] GetFileNames()
-        {
-            return GetFileNames("*");
-        }
-
-        /// <summary>
-        /// The names of the container's files that match the pattern (e.g. "*.sav").
-        /// </summary>
-        public string[] GetFileNames(string searchPattern)
-        {
-            string[] files = Directory.GetFiles(_root, searchPattern);
-            for (int i = 0; i < files.Length; i++)
-            {
-                files[i] = Path.GetFileName(files[i]);
-            }
-            return files;
-        }
-
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 }

@@ -44,7 +44,7 @@ namespace Microsoft.Xna.Framework.Storage
         {
             string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "HDRExample", displayName);
             Directory.CreateDirectory(root);
-            return StorageAsyncResult.Complete(new StorageContainer(this, displayName, root), callback, state);
+            return StorageAsyncResult.Complete(new StorageContainer(root), callback, state);
         }
 
         /// <summary>

@@ -144,7 +144,6 @@ namespace GTAttack.Core
             _gameState = gameState;
             gameState.Initialize();
             gameState.Load();
-            gameState.LoadingPercentage = 100f;
             gameState.OnLoadingCompleted();
         }
 
@@ -212,11 +211,8 @@ namespace GTAttack.Core
             SunBurn.Update(gameTime);
 
             GameState gameState = _gameState;
-            if (gameState != null)
-            {
-                gameState.Update(gameTime);
-                gameState.UpdateLayers(gameTime);
-            }
+            gameState.Update(gameTime);
+            gameState.UpdateLayers(gameTime);
 
             base.Update(gameTime);
         }
@@ -253,20 +249,17 @@ namespace GTAttack.Core
         /// </summary>
         private void DrawView(Camera3D camera, GameTime gameTime)
         {
-            if (_gameState != null)
+            if (camera != null)
             {
-                if (camera != null)
-                {
-                    SunBurn.BeginFrameRendering(camera.SceneState);
-                }
+                SunBurn.BeginFrameRendering(camera.SceneState);
+            }
 
-                _gameState.Draw(gameTime);
-                _gameState.DrawLayers(gameTime);
+            _gameState.Draw(gameTime);
+            _gameState.DrawLayers(gameTime);
 
-                if (camera != null)
-                {
-                    SunBurn.EndFrameRendering();
-                }
+            if (camera != null)
+            {
+                SunBurn.EndFrameRendering();
             }
 
             SunBurn.GetManager<GuiManager>().Draw(gameTime);

@@ -17,7 +17,7 @@ namespace GTAttack.Core
     {
         private readonly List<Layer> _layers = new List<Layer>();
 
-        /// <param name="name">The state's name.</param>
+        /// <param name="name">The state's name; nothing reads it.</param>
         /// <param name="application">The running application.</param>
         /// <param name="width">Width the state is laid out for.</param>
         /// <param name="height">Height the state is laid out for.</param>
@@ -25,11 +25,8 @@ namespace GTAttack.Core
         /// <param name="shadowDetail">Detail asked for; not applied either.</param>
         protected GameState(string name, Application application, int width, int height, DetailPreference lightingDetail, DetailPreference shadowDetail)
         {
-            Name = name;
             Application = application;
         }
-
-        public string Name { get; private set; }
 
         public Application Application { get; private set; }
 
@@ -42,9 +39,13 @@ namespace GTAttack.Core
         }
 
         /// <summary>
-        /// How far Load has got, in percent: 0 before and 100 after.
+        /// How far Load has got, in percent. A state loads within LoadGameState, before anything
+        /// can read this, so it is always 100.
         /// </summary>
-        public float LoadingPercentage { get; internal set; }
+        public float LoadingPercentage
+        {
+            get { return 100f; }
+        }
 
         /// <summary>
         /// Raised by Application.LoadGameState once Load has run.

@@ -28,7 +28,6 @@ namespace GTAttack.Core
             _duration = duration;
             _step = step;
             _completed = completed;
-            Value = start;
         }
 
         /// <summary>

@@ -92,7 +92,7 @@ namespace GTAttack.GUI
             if (IsFocusedButton)
             {
                 var screen = (Screen)Parent;
-                skin = screen.HasFocus && screen.PlayerInput != null && screen.PlayerInput.Buttons.A.IsDown ? Pressed : Selected;
+                skin = screen.HasFocus && screen.PlayerInput.Buttons.A.IsDown ? Pressed : Selected;
             }
 
             if (skin.BackgroundTexture != null)

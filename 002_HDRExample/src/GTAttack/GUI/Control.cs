@@ -57,9 +57,7 @@ namespace GTAttack.GUI
 
         public virtual Control Clone()
         {
-            var clone = (Control)MemberwiseClone();
-            clone.Parent = null;
-            return clone;
+            return (Control)MemberwiseClone();
         }
 
         /// <summary>

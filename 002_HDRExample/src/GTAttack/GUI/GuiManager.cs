@@ -68,13 +68,6 @@ namespace GTAttack.GUI
         public void Unload()
         {
             Clear();
-            if (_spriteBatch != null)
-            {
-                _spriteBatch.Dispose();
-                _spriteBatch = null;
-                _effect.Dispose();
-                _effect = null;
-            }
         }
 
         /// <summary>
@@ -84,7 +77,7 @@ namespace GTAttack.GUI
         public void Update(GameTime gameTime)
         {
             Screen focused = Screen._focusedScreen;
-            if (focused != null && focused.IsVisible && focused.PlayerInput != null && _screens.Contains(focused))
+            if (focused != null && focused.IsVisible && _screens.Contains(focused))
             {
                 HandleInput(focused, focused.PlayerInput);
             }

@@ -44,7 +44,7 @@ namespace GTAttack.GUI
 
         /// <summary>
         /// isFocusable false makes SetFocus do nothing; playerInput is the input the screen takes
-        /// while it has the focus (null for none).
+        /// while it has the focus (null only for screens that are not focusable).
         /// </summary>
         public Screen(bool isVisible, bool isFocusable, PlayerInput playerInput, int width, int height)
         {

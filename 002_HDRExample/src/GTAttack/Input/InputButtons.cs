@@ -17,8 +17,6 @@ namespace GTAttack.Input
         public readonly InputButton DpadRight = new InputButton();
         public readonly InputButton DpadUp = new InputButton();
         public readonly InputButton DpadDown = new InputButton();
-        public readonly InputButton LeftShoulder = new InputButton();
-        public readonly InputButton RightShoulder = new InputButton();
 
         /// <summary>
         /// Takes this frame's reading of every button from the pad state.
@@ -35,8 +33,6 @@ namespace GTAttack.Input
             DpadRight.Update(state.IsButtonDown(Buttons.DPadRight));
             DpadUp.Update(state.IsButtonDown(Buttons.DPadUp));
             DpadDown.Update(state.IsButtonDown(Buttons.DPadDown));
-            LeftShoulder.Update(state.IsButtonDown(Buttons.LeftShoulder));
-            RightShoulder.Update(state.IsButtonDown(Buttons.RightShoulder));
         }
     }
 }

@@ -22,11 +22,6 @@ namespace GTAttack.Input
         /// </summary>
         public PlayerIndex PlayerIndex { get; private set; }
 
-        /// <summary>
-        /// True while the game pad is connected.
-        /// </summary>
-        public bool IsConnected { get; private set; }
-
         public InputButtons Buttons { get; private set; }
 
         public InputThumbSticks ThumbSticks
@@ -40,16 +35,15 @@ namespace GTAttack.Input
         }
 
         /// <summary>
-        /// Reads the game pad. A disconnected pad reads as nothing pressed.
+        /// Reads the game pad; the right stick is not read, as nothing reads it. A disconnected
+        /// pad reads as nothing pressed.
         /// </summary>
         internal void Update()
         {
             GamePadState state = GamePad.GetState(PlayerIndex);
 
-            IsConnected = state.IsConnected;
             Buttons.Update(state);
             _thumbSticks.LeftStickVector = state.ThumbSticks.Left;
-            _thumbSticks.RightStickVector = state.ThumbSticks.Right;
             _triggers.LeftTriggerFloat = state.Triggers.Left;
             _triggers.RightTriggerFloat = state.Triggers.Right;
         }

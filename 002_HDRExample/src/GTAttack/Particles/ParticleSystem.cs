@@ -10,17 +10,15 @@ namespace GTAttack.Particles
     public class ParticleSystem
     {
         public ParticleSystem()
-            : this(string.Empty)
         {
-        }
-
-        public ParticleSystem(string name)
-        {
-            Name = name;
             World = Matrix.Identity;
         }
 
-        public string Name { get; private set; }
+        /// <param name="name">The effect's name; nothing reads it.</param>
+        public ParticleSystem(string name)
+            : this()
+        {
+        }
 
         public ParticleEffect Effect { get; set; }
 

@@ -2,7 +2,6 @@ using GTAttack.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using SynapseGaming.LightingSystem.Rendering;
 
 namespace GTAttack.Rendering
 {
@@ -24,14 +23,6 @@ namespace GTAttack.Rendering
             : base(gameState)
         {
             _clearScreen = clearScreen;
-        }
-
-        /// <summary>
-        /// True once the splash has been shown for its full time.
-        /// </summary>
-        public bool DisplayComplete
-        {
-            get { return SplashScreenGameComponent.DisplayComplete; }
         }
 
         public void LoadContent(IContentCatalogue catalogue, ContentManager manager)

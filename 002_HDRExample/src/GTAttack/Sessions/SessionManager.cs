@@ -9,15 +9,10 @@ namespace GTAttack.Sessions
     /// </summary>
     public static class SessionManager
     {
-        private static readonly Dictionary<PlayerIndex, IdentifiedPlayer> _localPlayers = new Dictionary<PlayerIndex, IdentifiedPlayer>();
-
         /// <summary>
         /// The identified players of this machine, by the pad they play with.
         /// </summary>
-        public static IDictionary<PlayerIndex, IdentifiedPlayer> LocalPlayers
-        {
-            get { return _localPlayers; }
-        }
+        public static IDictionary<PlayerIndex, IdentifiedPlayer> LocalPlayers { get; } = new Dictionary<PlayerIndex, IdentifiedPlayer>();
 
         /// <summary>
         /// The open session, or null.
@@ -29,7 +24,7 @@ namespace GTAttack.Sessions
         /// </summary>
         public static IdentifiedPlayer GetIdentifiedPlayer(LogicalPlayerIndex index)
         {
-            foreach (IdentifiedPlayer player in _localPlayers.Values)
+            foreach (IdentifiedPlayer player in LocalPlayers.Values)
             {
                 if (player.LogicalPlayerIndex == index)
                 {

@@ -37,10 +37,8 @@ namespace HDRExample.Screens
             SunBurn.PostProcessManager.RemovePostProcessor(HDRGame.HDR);
             // Load adds a new track manager each race, and GetManager finds the first one added.
             SunBurn.RemoveManager(trackmanager);
-            trackmanager = null;
 
             spriteBatch.Dispose();
-            spriteBatch = null;
             Instance = null;
 
             (HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2).Unload();

@@ -22,7 +22,6 @@ namespace HDRExample.Storage
         public SaveManager(IManagerServiceProvider sceneinterface)
         {
             _sceneInterface = sceneinterface;
-            ManagerProcessOrder = 100;
         }
 
         public Type ManagerType

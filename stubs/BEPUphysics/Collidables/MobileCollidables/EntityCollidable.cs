@@ -27,11 +27,6 @@ namespace BEPUphysics.Collidables.MobileCollidables
         /// </summary>
         public Vector3 LocalPosition { get; set; }
 
-        internal Entity Entity
-        {
-            get { return _entity; }
-        }
-
         internal override BoundingBox GetBoundingBox()
         {
             Matrix rotation = Matrix.CreateFromQuaternion(_entity.Orientation);

@@ -12,7 +12,6 @@ namespace GTAttack.Sessions.Live
             : base(playerInput)
         {
             Gamer = gamer;
-            UniqueId = gamer.Gamertag;
             DisplayName = gamer.Gamertag;
         }
 

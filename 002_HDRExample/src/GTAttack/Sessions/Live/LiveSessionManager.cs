@@ -31,18 +31,13 @@ namespace GTAttack.Sessions.Live
         private bool _identifying;
 
         /// <summary>
-        /// Starts with no identified player and no session, and follows the profiles signing in
-        /// and out from now on.
+        /// Follows the profiles signing in and out from now on.
         /// </summary>
         public LiveSessionManager(Game game)
         {
             GraphicsDeviceManager = (IGraphicsDeviceService)game.Services.GetService(typeof(IGraphicsDeviceService));
             OwnerSceneInterface = Application.SunBurn;
             ManagerProcessOrder = 100;
-
-            SessionManager.LocalPlayers.Clear();
-            SessionManager.CurrentSession = null;
-            _networkSession = null;
 
             SignedInGamer.SignedIn += OnProfileChanged;
             SignedInGamer.SignedOut += OnProfileChanged;
@@ -93,11 +88,14 @@ namespace GTAttack.Sessions.Live
             SessionCreated?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Looks for player matches; the game only ever looks for LIVE sessions, so sessionType
+        /// is not read.
+        /// </summary>
         public void FindSessions(SessionType sessionType, byte maxLocalGamers, SessionProperties properties)
         {
-            NetworkSessionType networkSessionType = sessionType == SessionType.WideAreaNetwork ? NetworkSessionType.PlayerMatch : NetworkSessionType.Local;
             List<AvailableSession> sessions = new List<AvailableSession>();
-            foreach (AvailableNetworkSession found in NetworkSession.Find(networkSessionType, maxLocalGamers,
+            foreach (AvailableNetworkSession found in NetworkSession.Find(NetworkSessionType.PlayerMatch, maxLocalGamers,
                                                                           LiveSessionProperties.ConvertToLiveSessionProperties(properties)))
             {
                 sessions.Add(new LiveAvailableSession(found));
@@ -186,14 +184,11 @@ namespace GTAttack.Sessions.Live
         }
 
         /// <summary>
-        /// Profiles may sign in or out from any thread; the change is kept for the next Update.
+        /// The change is kept for the next Update.
         /// </summary>
         private void OnProfileChanged(object sender, EventArgs e)
         {
-            lock (_profileChanges)
-            {
-                _profileChanges.Add(e);
-            }
+            _profileChanges.Add(e);
         }
 
         /// <summary>
@@ -204,12 +199,8 @@ namespace GTAttack.Sessions.Live
         /// </summary>
         private void ApplyProfileChanges()
         {
-            EventArgs[] changes;
-            lock (_profileChanges)
-            {
-                changes = _profileChanges.ToArray();
-                _profileChanges.Clear();
-            }
+            EventArgs[] changes = _profileChanges.ToArray();
+            _profileChanges.Clear();
 
             foreach (EventArgs change in changes)
             {
