@@ -27,9 +27,7 @@ namespace HDRExample.Tests
             OnlinePeer peer = null;
             try
             {
-                _game.Choose("ONLINE");
-                _game.WaitForText("HOST");
-                _game.Choose("HOST");
+                ChooseHost();
                 _game.WaitForState("LobbyGameState");
                 _game.WaitUntil(() => _game.VisibleTexts().Contains("Player One.....NOT READY"), 10, "the host's row");
                 Assert.True(_game.Get(() => LiveSessionManager._networkSession.IsHost));
@@ -48,6 +46,13 @@ namespace HDRExample.Tests
                 _game.Press(GameHarness.DpadRight);
                 _game.WaitUntil(() => peer.Received(MessageTypes.RaceInfo).Count == 1, 5, "the race packet");
                 Assert.Equal(new byte[] { (byte)MessageTypes.RaceInfo, 1, 4, 4, 0 }, peer.Received(MessageTypes.RaceInfo)[0]);
+                // Right again: POKER, points 4 shown as 5, which the host itself races to; then BATTLE.
+                _game.Press(GameHarness.DpadRight);
+                _game.WaitForText("POKER");
+                Assert.Contains("POINTS: 5", _game.VisibleTexts());
+                Assert.Equal(5, _game.Get(() => HDRGame.PokerPoints));
+                _game.Press(GameHarness.DpadRight);
+                _game.WaitForText("BATTLE");
                 _game.Press(GameHarness.B);
                 Assert.Single(peer.Received(MessageTypes.CarSelect));
 
@@ -80,9 +85,7 @@ namespace HDRExample.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                _game.Choose("ONLINE");
-                _game.WaitForText("HOST");
-                _game.Choose("HOST");
+                ChooseHost();
                 _game.WaitForState("LobbyGameState");
 
                 // A profile signing in on pad two ends the lobby and its session.
@@ -92,9 +95,7 @@ namespace HDRExample.Tests
 
                 // With two players here, HOST is refused.
                 _game.WaitForText("ONLINE");
-                _game.Choose("ONLINE");
-                _game.WaitForText("HOST");
-                _game.Choose("HOST");
+                ChooseHost();
                 _game.WaitForText("ONLY ONE PLAYER MAY BE SIGNED IN");
                 Assert.Equal("MainMenuGameState", _game.State);
                 _game.Press(GameHarness.B);
@@ -102,6 +103,33 @@ namespace HDRExample.Tests
             finally
             {
                 _game.Do(() => SignedInGamer.SignOut(PlayerIndex.Two));
+                Guide.SimulateTrialMode = true;
+            }
+            _game.ToMainMenu();
+        }
+
+        [Fact, Order(607)]
+        public void J8_PlayerOneSigningOutInTheLobbyBringsBackTheTitle()
+        {
+            _game.ToMainMenu();
+            string gamertag = _game.Get(() => SignedInGamer.SignedInGamers[PlayerIndex.One].Gamertag);
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                ChooseHost();
+                _game.WaitForState("LobbyGameState");
+                _game.Do(() => SignedInGamer.SignOut(PlayerIndex.One));
+                _game.WaitForState("MainMenuGameState");
+                _game.WaitForText("PRESS START");
+                Assert.Null(_game.Get(() => LiveSessionManager._networkSession));
+            }
+            finally
+            {
+                _game.Do(() =>
+                {
+                    if (SignedInGamer.SignedInGamers[PlayerIndex.One] == null)
+                        SignedInGamer.SignIn(PlayerIndex.One, gamertag);
+                });
                 Guide.SimulateTrialMode = true;
             }
             _game.ToMainMenu();
@@ -155,19 +183,22 @@ namespace HDRExample.Tests
             _game.ToMainMenu();
             _game.Do(RaceScene.Install);
             Guide.SimulateTrialMode = false;
-            OnlinePeer peer = null;
+            OnlinePeer peer = null, second = null;
             try
             {
-                // The game joins the peer's lobby, the peer picks Mumati, both get ready and the peer
-                // starts the match.
+                // The game joins the peer's lobby, then a second peer; the peers pick Mumati and
+                // Atilog, all get ready and the first peer starts the match.
                 peer = OnlinePeer.Host(_game);
                 ChooseJoin();
                 _game.WaitForState("LobbyGameState");
+                second = OnlinePeer.Join(_game);
                 peer.Send(w => w.Write(new byte[] { (byte)MessageTypes.CarSelect, (byte)CarType.Mumati }));
+                second.Send(w => w.Write(new byte[] { (byte)MessageTypes.CarSelect, (byte)CarType.Atilog }));
                 _game.Press(GameHarness.Start);
                 _game.Do(() =>
                 {
                     peer.Session.LocalGamers[0].IsReady = true;
+                    second.Session.LocalGamers[0].IsReady = true;
                     peer.Session.StartGame();
                 });
                 _game.WaitForState("Track1");
@@ -176,6 +207,13 @@ namespace HDRExample.Tests
                 GI_RaceTrackManager_Competitor ghost = _game.Get(() => track.Competitors.Find(c => c.Controller.GetType().Name == "GhostInputController"));
                 Assert.Contains(_game.Get(() => ghost.Controller.ParentObject),
                     _game.Get(() => GameHarness.Field<Dictionary<CarType, SceneObject[]>>(typeof(CarFactory), "AllCars")[CarType.Mumati]));
+
+                // Three racers: the second peer's Atilog stands on grid slot 2, its local id.
+                Assert.Equal(3, _game.Get(() => track.Competitors.Count));
+                SceneObject[] atilogs = _game.Get(() => GameHarness.Field<Dictionary<CarType, SceneObject[]>>(typeof(CarFactory), "AllCars")[CarType.Atilog]);
+                GI_RaceTrackManager_Competitor secondGhost = _game.Get(() => track.Competitors.Find(c => Array.IndexOf(atilogs, c.Controller.ParentObject) >= 0));
+                Assert.Equal("GhostInputController", secondGhost.Controller.GetType().Name);
+                Assert.InRange(Vector3.Distance(new Vector3(-4, 0, 28.75f), _game.Get(() => secondGhost.Controller.ParentObject.World.Translation)), 0, 1);
 
                 // Loaded: the game tells the host and holds its countdown; the host's clock comes
                 // back answered.
@@ -231,8 +269,17 @@ namespace HDRExample.Tests
             finally
             {
                 peer?.Dispose();
+                second?.Dispose();
                 Guide.SimulateTrialMode = true;
             }
+        }
+
+        /// <summary> From the root of the main menu: ONLINE, then HOST. </summary>
+        private void ChooseHost()
+        {
+            _game.Choose("ONLINE");
+            _game.WaitForText("HOST");
+            _game.Choose("HOST");
         }
 
         /// <summary> From the root of the main menu: ONLINE, then JOIN. </summary>

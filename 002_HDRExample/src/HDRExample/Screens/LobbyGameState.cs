@@ -340,7 +340,7 @@ namespace HDRExample.Screens
                 SunBurn.LightManager.Unload();
 
                 SunBurn.Clear();
-                ClearMemory();
+                Application.SunBurn.GetManager<ISessionManager>().SessionClosed += new EventHandler(OnSessionClosed);
                 Application.SunBurn.GetManager<ISessionManager>().CloseSession();
                 Application.SunBurn.GetManager<ISessionManager>().PlayerLogoff -= new EventHandler<IdentifiedPlayerEventArgs>(PlayerLogOff);
                 Application.SunBurn.GetManager<ISessionManager>().PlayerLogin -= new EventHandler<IdentifiedPlayerEventArgs>(OnPlayerSignIn);
@@ -867,9 +867,10 @@ namespace HDRExample.Screens
             switch ((RaceStyle)racestyle)
             {
                 case RaceStyle.Battle:
-                    racetype.Text = raceselect.racetypebutton.Text = "BATTTLE";
+                    racetype.Text = raceselect.racetypebutton.Text = "BATTLE";
 
                     raceselect.lapspointsbutton.Text = lapslabel.Text = "LAPS: " + (laps + 1);
+                    HDRGame.Laps = laps + 1;
                     break;
                 case RaceStyle.Elimination:
                     racetype.Text = raceselect.racetypebutton.Text = "ELIMINATION";
@@ -877,10 +878,12 @@ namespace HDRExample.Screens
                     // range. For example, 194 becomes 4.
                     points %= 10;
                     raceselect.lapspointsbutton.Text = lapslabel.Text = "POINTS: " + (points + 1);
+                    HDRGame.EliminationPoints = points + 1;
                     break;
                 default:
                     racetype.Text = raceselect.racetypebutton.Text = "POKER";
                     raceselect.lapspointsbutton.Text = lapslabel.Text = "POINTS: " + (points + 1);
+                    HDRGame.PokerPoints = points + 1;
                     break;
             }
             SendRaceInfo();
@@ -988,7 +991,7 @@ namespace HDRExample.Screens
             switch ((RaceStyle)racestyle)
             {
                 case RaceStyle.Battle:
-                    racetype.Text = raceselect.racetypebutton.Text = "BATTTLE";
+                    racetype.Text = raceselect.racetypebutton.Text = "BATTLE";
 
                     raceselect.lapspointsbutton.Text = lapslabel.Text = "LAPS: " + (laps + 1);
                     break;

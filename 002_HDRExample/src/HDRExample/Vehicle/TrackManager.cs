@@ -289,7 +289,7 @@ namespace HDRExample.Vehicle
             else if (HDRGame.gameType== GameType.Live)
             {
                 networkmanager = OwnerSceneInterface.GetManager<GamePlayNetworkManager>(true);
-                for (int i = 0; i < HDRGame.NumberOfPlayers; ++i)
+                for (int i = 0; i < networkmanager.NumberOfPlayers; ++i)
                 {
                     competitor = racemanager.getCompetitor(i);
 

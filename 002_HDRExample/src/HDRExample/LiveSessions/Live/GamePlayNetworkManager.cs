@@ -83,7 +83,7 @@ namespace HDRExample.LiveSessions.Live
         /// </summary>
         public static int NetWorkClock = 0;//network clock
         private Dictionary<int, string> Names;//keys are network ids, used to store gamertags
-        private int NumberOfPlayers;//total racers
+        public int NumberOfPlayers;//total racers
         private Dictionary<int, int> DummyList = new Dictionary<int, int>();//keys are network ids
         private Dictionary<int, CarType> cars;//keys are network ids
         /// <summary>
