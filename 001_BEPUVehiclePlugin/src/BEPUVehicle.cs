@@ -45,15 +45,21 @@ namespace BEPUVehiclePlugin
         public BaseBEPUEntity VehicleBodyPhysicsComponent
         {
             get { return _vehicleBodyPhysicsComponent; }
-            // Takes the old physics entity out before swapping the body, then rebuilds and submits
-            // it, so a new vehicle is built around the new body.
+            // Takes the wheels off and the old physics entity out before swapping the body, then
+            // rebuilds and submits it and puts the wheels back at their attachment points, so a
+            // new vehicle is built around the new body with the same wheels.
             set
             {
+                List<BEPUWheel> wheels = new List<BEPUWheel>(_wheels);
+                foreach (BEPUWheel wheel in wheels)
+                    RemoveWheel(wheel);
                 OnRemovePhysicsEntity();
                 _vehicleBodyPhysicsComponent = value;
 
                 OnInitialize();
                 OnSubmitPhysicsEntity();
+                foreach (BEPUWheel wheel in wheels)
+                    AddWheel(wheel, true);
             }
         }
         private string _physicsComponentType;

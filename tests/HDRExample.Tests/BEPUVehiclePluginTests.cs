@@ -112,6 +112,14 @@ namespace HDRExample.Tests
             Assert.All(wheels, wheel => Assert.False(wheel.Wheel.Brake.IsBraking));
             step();
             Assert.True(body.LinearVelocity.Length() > 0.01f);
+
+            // A new body: the vehicle built round it keeps the wheels, which can still be removed.
+            BEPUBox newBody = new BEPUBox();
+            car.Components.Add(newBody);
+            vehicle.VehicleBodyPhysicsComponent = newBody;
+            Assert.All(wheels, wheel => Assert.Same(vehicle.PhysicsEntity, wheel.Wheel.Vehicle));
+            vehicle.RemoveWheel(wheels[0]);
+            Assert.Null(wheels[0].Wheel.Vehicle);
         }
     }
 }
