@@ -1,8 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using GTAttack.Sessions;
 using HDRExample.Screens;
 using HDRExample.Vehicle;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -71,6 +74,36 @@ namespace HDRExample.Tests
             _game.Press(GameHarness.A);
             _game.ToMainMenu();
             _game.Do(() => track4.SetValue(null, null));
+            _game.ForgetCareer();
+        }
+
+        [Fact, Order(820)]
+        public void J7_SigningOutOnTheStandingsLeavesNoScreenWaitingForTheNextSession()
+        {
+            RaceManager races = EnterCareer();
+            string gamertag = _game.Get(() => SignedInGamer.SignedInGamers[PlayerIndex.One].Gamertag);
+            _game.WaitForText("START");
+            _game.Press(GameHarness.A);
+            FinishCareerRace(1, 2, 3, 4);
+            try
+            {
+                _game.Do(() => SignedInGamer.SignOut(PlayerIndex.One));
+                _game.WaitForState("MainMenuGameState");
+                _game.WaitForText("PRESS START");
+                // The standings would otherwise take the next session created from the menu.
+                ISessionManager sessions = _game.Get(() => GTAttack.Core.Application.SunBurn.GetManager<ISessionManager>(true));
+                EventHandler created = _game.Get(() => GameHarness.Field<EventHandler>(sessions, "SessionCreated"));
+                Assert.DoesNotContain(created?.GetInvocationList() ?? new Delegate[0], d => d.Target is StandingsGameState);
+            }
+            finally
+            {
+                _game.Do(() =>
+                {
+                    if (SignedInGamer.SignedInGamers[PlayerIndex.One] == null)
+                        SignedInGamer.SignIn(PlayerIndex.One, gamertag);
+                });
+            }
+            _game.ToMainMenu();
             _game.ForgetCareer();
         }
 

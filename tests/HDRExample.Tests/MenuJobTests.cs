@@ -450,6 +450,10 @@ namespace HDRExample.Tests
                 _game.WaitForState("CupSelectGameState");
                 _game.WaitForText("START");
                 _game.Press(GameHarness.A);
+                // B during the fade that START's click begins starts no second way out.
+                _game.WaitUntil(() => GameHarness.Field<bool>(GTAttack.Core.Application.Instance, "_fadeRunning")
+                    && GameHarness.Field<float>(GTAttack.Core.Application.Instance, "_fadeTo") == 1, 3, "the fade out");
+                _game.Press(GameHarness.B);
                 _game.WaitForState("CarSelectGameState");
                 Assert.Equal(Cups.BattleCup, races.CurrentCup);
                 Assert.Equal(Cups.BattleCup, races.ContinueCup);
@@ -512,6 +516,62 @@ namespace HDRExample.Tests
                 });
                 _game.ForgetCareer();
             }
+        }
+
+        [Fact, Order(395)]
+        public void J18_SigningOutBeforeTheMenuOrDuringAFadeBringsBackOnlyTheTitle()
+        {
+            _game.ToMainMenu();
+            string gamertag = _game.Get(() => SignedInGamer.SignedInGamers[PlayerIndex.One].Gamertag);
+            try
+            {
+                // B on the track screen, then a sign-out during its fade.
+                _game.ChooseStyle("QUICK RACE", "BATTLE");
+                _game.WaitForText("SELECT CAR");
+                _game.Press(GameHarness.B);
+                SignOutToTheTitle(gamertag);
+
+                // Start at the title, then a sign-out before the menu appears.
+                _game.WaitUntil(() => GameHarness.Field<Indiefreaks.AceOnSteroids.Layers.PressStartLayer>(
+                    GTAttack.Core.Application.GameState, "_pressStartLayer").Alpha == 1, 10, "the title");
+                _game.Frames(5);
+                _game.Press(GameHarness.Start);
+                SignOutToTheTitle(gamertag);
+
+                // B on the car screen, then a sign-out during its fade.
+                _game.ToMainMenu();
+                _game.ChooseStyle("QUICK RACE", "BATTLE");
+                _game.WaitForText("SELECT CAR");
+                _game.Choose("SELECT CAR");
+                _game.WaitForText("RACE!");
+                _game.Press(GameHarness.B);
+                SignOutToTheTitle(gamertag);
+            }
+            finally
+            {
+                _game.Do(() =>
+                {
+                    if (SignedInGamer.SignedInGamers[PlayerIndex.One] == null)
+                        SignedInGamer.SignIn(PlayerIndex.One, gamertag);
+                });
+            }
+            _game.ToMainMenu();
+        }
+
+        /// <summary>
+        /// Signs player one out, waits for a new title and, past the second the left screen was
+        /// waiting for, checks that the title alone is shown; then signs player one in again.
+        /// </summary>
+        private void SignOutToTheTitle(string gamertag)
+        {
+            object left = _game.Get(() => GTAttack.Core.Application.GameState);
+            _game.Do(() => SignedInGamer.SignOut(PlayerIndex.One));
+            _game.WaitUntil(() => GTAttack.Core.Application.GameState != left, 5, "a new state");
+            _game.WaitForText("PRESS START");
+            _game.Frames(45);
+            Assert.Equal("MainMenuGameState", _game.State);
+            Assert.Equal(new[] { "PRESS START" }, _game.VisibleTexts());
+            _game.Do(() => SignedInGamer.SignIn(PlayerIndex.One, gamertag));
         }
 
         /// <summary> Presses a pad button and checks the focused button's text afterwards. </summary>

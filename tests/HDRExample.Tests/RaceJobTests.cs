@@ -55,6 +55,17 @@ namespace HDRExample.Tests
             _game.WaitUntil(() => player.CurrentPosition == 1, 2, "first place");
             Assert.Equal(1, _game.Get(() => player.CurrentLap));
             _game.WaitUntil(() => GameHarness.Field<string>(Track1.Instance, "Position") == "POSITION 1/4", 2, "the HUD position");
+
+            // A gate moved during the race takes its racing line with it, and back again.
+            TrackInterface gate = _game.Get(() => track.GetInterface(4));
+            Vector3 node = _game.Get(() => gate.nodes[1].Position);
+            foreach (float shift in new[] { 20f, -20f })
+            {
+                _game.Do(() => gate.Owner.World *= Matrix.CreateTranslation(0, 0, shift));
+                _game.Frames(2);
+                Vector3 expected = shift > 0 ? node + new Vector3(0, 0, shift) : node;
+                Assert.True(Vector3.Distance(expected, _game.Get(() => gate.nodes[1].Position)) < 0.01f, "node at " + gate.nodes[1].Position);
+            }
             LeaveRace();
         }
 
@@ -225,8 +236,17 @@ namespace HDRExample.Tests
             ISceneEntity other = _game.Get(() => target.Controller.ParentObject);
             _game.WaitUntil(() => track.GetRaceStatus() == RaceTrackManager_RaceStatus.Racing, 10, "Racing");
 
-            // An absorbed weapon is the only way to one (no pickup calls WeaponAdded).
-            _game.Do(() => car.Components.GetComponent<PlayerWeaponComponent>().AbsorbWeapon(Weapons.ResetLap));
+            // An absorbed weapon is the only way to one (no pickup calls WeaponAdded). Horsepower,
+            // fired with A, drives the wheels fifty times harder until a weapon absorbed meanwhile
+            // ends it.
+            PlayerWeaponComponent weapon = _game.Get(() => car.Components.GetComponent<PlayerWeaponComponent>());
+            Func<float> force = () => ((BEPUVehiclePlugin.BEPUBasicWheel)CarFactory.PlayerWheels[CarType.Enzo][0]).Wheel.DrivingMotor.MaximumForwardForce;
+            float normal = _game.Get(force);
+            _game.Do(() => weapon.AbsorbWeapon(Weapons.Horsepower));
+            _game.Press(GameHarness.A);
+            Assert.Equal(normal * 50, _game.Get(force), 1f);
+            _game.Do(() => weapon.AbsorbWeapon(Weapons.ResetLap));
+            Assert.Equal(normal, _game.Get(force), 1f);
             Assert.True(_game.Get(() => HDRGame.screen.IsVisible));
             Assert.Equal("Reset Lap", _game.Get(() => HDRGame.wname.Text));
 

@@ -134,7 +134,7 @@ namespace HDRExample
 
             // MediaPlayer.Volume runs from 0 to 1, so it is scaled by 100 before the result is
             // stored as a whole number.
-            Volume = (uint)Math.Max(100, MediaPlayer.Volume * 100);
+            Volume = (uint)Math.Min(100, MediaPlayer.Volume * 100);
 
             //Content managers are used to enable loading of the game contents
             CManager1 = new ContentManager(Services, "Content");
@@ -462,9 +462,9 @@ namespace HDRExample
 
         private void HandleInput()
         {
-            padState = GamePad.GetState(PlayerIndex.One);
-
             prevPadState = padState;
+
+            padState = GamePad.GetState(PlayerIndex.One);
         }
 
         /// <summary>
@@ -611,7 +611,7 @@ namespace HDRExample
             rotation.Yaw = rotation.Pitch = rotation.Roll = 0f;
             newEmitter.ReleaseRotation = rotation;
             newEmitter.ParticleTexture = GTAttack.Core.Application.ContentManager.Load<Texture2D>("Particles/Particle006");
-            newEmitter.ParticleTextureAssetPath = "Particles/Particle003";
+            newEmitter.ParticleTextureAssetPath = "Particles/Particle006";
             si3 = new ProjectMercury.Modifiers.ScaleInterpolator3();
             si3.InitialScale = 6f;
             si3.MedianScale = 6f;

@@ -1,5 +1,5 @@
 // Stand-in for SunBurn's light manager (SynapseGaming.LightingSystem.Lights): holds the submitted
-// lights until Clear or Unload; lighting is not drawn.
+// lights until Remove, Clear or Unload; lighting is not drawn.
 using System;
 using System.Collections.Generic;
 using SynapseGaming.LightingSystem.Core;
@@ -12,6 +12,8 @@ namespace SynapseGaming.LightingSystem.Lights
     public interface ILightManager : IManager
     {
         void Submit(PointLight light);
+
+        void Remove(PointLight light);
     }
 
     public class LightManager : BaseManager, ILightManager
@@ -32,6 +34,11 @@ namespace SynapseGaming.LightingSystem.Lights
         {
             if (!_lights.Contains(light))
                 _lights.Add(light);
+        }
+
+        public void Remove(PointLight light)
+        {
+            _lights.Remove(light);
         }
 
         public override void Clear()

@@ -95,6 +95,7 @@ namespace HDRExample.DebugDrawing
 
             Application.Instance.GraphicsDeviceManager.GraphicsDevice.DepthStencilState = oldDepthState;
             Application.Instance.GraphicsDeviceManager.GraphicsDevice.RasterizerState = oldState;
+            newDepthStencilState.Dispose();
         }
 
         public void AddTrack(TrackInterface t)

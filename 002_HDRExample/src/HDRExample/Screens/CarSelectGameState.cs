@@ -442,7 +442,9 @@ namespace HDRExample.Screens
             // the screen is black.
             Timer.Create(1, false, delegate(Timer tick)
             {
-
+                // A sign-out during the fade has already torn this screen down.
+                if (!playersignedin)
+                    return;
 
                 // Order matters here. The GUI, scene and HDR post-processor are removed before
                 // content is unloaded, so nothing renders with disposed assets.
@@ -481,7 +483,8 @@ namespace HDRExample.Screens
             Application.FadeOut(Color.Black, 1.0f);
             Timer.Create(1, false, delegate(Timer tick)
             {
-
+                if (!playersignedin)
+                    return;
 
                 SunBurn.GetManager<IGuiManager>().Clear();
                 SunBurn.Clear();

@@ -201,6 +201,10 @@ namespace HDRExample.Screens
             continuemenu.continuebutton.Clicked -= new EventHandler(this.OnSelectCup);
             continuemenu.restartbutton.Clicked -= new EventHandler(this.OnCupRestart);
             selectcupmenu.startbutton.Clicked -= new EventHandler(this.OnSelectCup);
+            // Also stops B from queuing a second teardown during the fade.
+            firstupdate = false;
+            // The cup is taken now, so a D-pad press during the fade cannot change it.
+            Cups cup = (Cups)Cup;
             //Reset the cup to continue to a value that matches no cup, so the restarted cup starts fresh.
             manager.ContinueCup = Cups.Count;
             // Without this, a sign-out during the fade would run PlayerLogOff's teardown as well
@@ -213,7 +217,7 @@ namespace HDRExample.Screens
                 
                 SunBurn.Clear();
                 SunBurn.PostProcessManager.RemovePostProcessor(HDRGame.HDR);
-                manager.CurrentCup = (Cups)Cup;
+                manager.CurrentCup = cup;
                 ClearMemory();
                 spriteBatch.Dispose();
                 spriteBatch = null;
@@ -230,6 +234,8 @@ namespace HDRExample.Screens
             continuemenu.continuebutton.Clicked -= new EventHandler(this.OnSelectCup);
             continuemenu.restartbutton.Clicked -= new EventHandler(this.OnCupRestart);
             selectcupmenu.startbutton.Clicked -= new EventHandler(this.OnSelectCup);
+            firstupdate = false;
+            Cups cup = (Cups)Cup;
 
             GTAttack.Core.Application.SunBurn.GetManager<ISessionManager>(true).PlayerLogoff -= new EventHandler<IdentifiedPlayerEventArgs>(this.PlayerLogOff);
             GTAttack.Core.Application.FadeOut(Color.Black, 1f);
@@ -237,7 +243,7 @@ namespace HDRExample.Screens
             {
                 SunBurn.Clear();
                 SunBurn.PostProcessManager.RemovePostProcessor(HDRGame.HDR);
-                manager.CurrentCup = (Cups)Cup;
+                manager.CurrentCup = cup;
                 ClearMemory();
                 spriteBatch.Dispose();
                 spriteBatch = null;
@@ -312,6 +318,10 @@ namespace HDRExample.Screens
                         // Cleared on the first B press so a second press during the fade cannot
                         // queue another teardown.
                         firstupdate = false;
+                        // The cup menus' clicks are unhooked too, so START cannot queue another.
+                        continuemenu.continuebutton.Clicked -= new EventHandler(this.OnSelectCup);
+                        continuemenu.restartbutton.Clicked -= new EventHandler(this.OnCupRestart);
+                        selectcupmenu.startbutton.Clicked -= new EventHandler(this.OnSelectCup);
                         //Return to the main menu.
                         GTAttack.Core.Application.SunBurn.GetManager<GTAttack.Sessions.ISessionManager>(true).PlayerLogoff -= new EventHandler<IdentifiedPlayerEventArgs>(this.PlayerLogOff);
                         SunBurn.GetManager<GTAttack.Sessions.ISessionManager>(true).CloseSession();

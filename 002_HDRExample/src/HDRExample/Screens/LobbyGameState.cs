@@ -293,6 +293,11 @@ namespace HDRExample.Screens
             GamePlayNetworkManager.Status = GameStatus.MainMenu;
             Application.SunBurn.GetManager<ISessionManager>().PlayerLogoff -= new EventHandler<IdentifiedPlayerEventArgs>(PlayerLogOff);
             Application.SunBurn.GetManager<ISessionManager>().PlayerLogin -= new EventHandler<IdentifiedPlayerEventArgs>(OnPlayerSignIn);
+            // As on the other exits, nothing reaches this lobby once it is torn down.
+            LobbyInstance = null;
+            LiveSessionManager._networkSession.GameStarted -= OnGameStarted;
+            LiveSessionManager._networkSession.GamerLeft -= OnGamerLeft;
+            LiveSessionManager._networkSession.GamerJoined -= OnGamerJoined;
             SunBurn.GetManager<ISessionManager>().CloseSession();
 
             gui.Clear();
@@ -313,6 +318,10 @@ namespace HDRExample.Screens
                 GamePlayNetworkManager.Status = GameStatus.MainMenu;
                 Application.SunBurn.GetManager<ISessionManager>().PlayerLogoff -= new EventHandler<IdentifiedPlayerEventArgs>(PlayerLogOff);
                 Application.SunBurn.GetManager<ISessionManager>().PlayerLogin -= new EventHandler<IdentifiedPlayerEventArgs>(OnPlayerSignIn);
+                LobbyInstance = null;
+                LiveSessionManager._networkSession.GameStarted -= OnGameStarted;
+                LiveSessionManager._networkSession.GamerLeft -= OnGamerLeft;
+                LiveSessionManager._networkSession.GamerJoined -= OnGamerJoined;
                 SunBurn.GetManager<ISessionManager>().CloseSession();
 
                 gui.Clear();
@@ -544,7 +553,8 @@ namespace HDRExample.Screens
                 }
                 else if (input.Buttons.X.IsReleased)
                 {
-                    if (LiveSessionManager._networkSession.LocalGamers.Count > 0 && LiveSessionManager._networkSession.IsHost)
+                    // Not again while race select is open, or its handlers would be attached twice.
+                    if (LiveSessionManager._networkSession.LocalGamers.Count > 0 && LiveSessionManager._networkSession.IsHost && !israceselectshowing)
                     {
                         buttonsscreen.IsVisible = false;
                         namesscreen.IsVisible = false;
@@ -933,6 +943,7 @@ namespace HDRExample.Screens
             HDRGame.Track = track;
             tracklabel.Text = raceselect.track.Text = SelectTrackGameState.tracknames[track];
             SendRaceInfo();
+            CenterText();
         }
 
         void OnTrackDecrease(object sender, EventArgs e)

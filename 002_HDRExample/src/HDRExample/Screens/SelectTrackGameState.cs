@@ -102,6 +102,9 @@ namespace HDRExample.Screens
 					Application.FadeOut(Color.Black);
 					Timer.Create(1, false, tick =>
 					{
+						// A sign-out during the fade has already torn this screen down.
+						if (!playersignedin)
+							return;
 						SunBurn.GetManager<IGuiManager>().Clear();
 						// Unsubscribed so that a later sign-out cannot run PlayerLogOff on this
 						// state after it has been left.
@@ -239,6 +242,8 @@ namespace HDRExample.Screens
 				Application.FadeOut(Color.Black);
 				Timer.Create(1, false, tick =>
 				{
+					if (!playersignedin)
+						return;
 					Application.SunBurn.GetManager<ISessionManager>().PlayerLogoff -= PlayerLogOff;
 					SunBurn.GetManager<IGuiManager>().Clear();
 					// The choices are only stored and car selection only loaded for quick-race or

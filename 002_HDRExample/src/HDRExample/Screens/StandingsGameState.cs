@@ -103,8 +103,9 @@ namespace HDRExample.Screens
 				}
                 
                 // Unsubscribed here so a later sign-out does not load the menu again from this
-                // screen.
+                // screen, and a later session does not load car select from it.
                 Application.SunBurn.GetManager<ISessionManager>(true).PlayerLogoff -= PlayerLogOff;
+                SunBurn.GetManager<ISessionManager>( true ).SessionCreated -= OnSessionCreated;
 
 				Application.LoadGameState( new Indiefreaks.AceOnSteroids.MainMenuGameState( Application.Instance, false ) );
 			}
@@ -152,6 +153,9 @@ namespace HDRExample.Screens
 			// screen.
 			Timer.Create( 1.0f, false, tick =>
 				{
+					// A sign-out during the fade has already left for the title.
+					if ( !playersignedin )
+						return;
 					Application.SunBurn.GetManager<ISessionManager>( true ).PlayerLogoff -= PlayerLogOff;
 
 					// unload all that was loaded

@@ -72,8 +72,9 @@ namespace HDRExample.Vehicle
 
         public void UnRegisterFrontThreat(RaceDriverAbstractController other)
         {
-            // Clears the threat whichever driver is passed, so any unregister drops it.
-            frontthreat = null;
+            // Clears the threat only when it is this driver's car, so another driver's stays.
+            if (other != null && frontthreat == other.ParentObject)
+                frontthreat = null;
         }
     }
 }

@@ -93,6 +93,8 @@ namespace HDRExample.Vehicle
             if (manager is IObjectManager)
             {
                 controller = null;
+                Application.SunBurn.LightManager.Remove(leftlight);
+                Application.SunBurn.LightManager.Remove(rightlight);
             }
         }
 

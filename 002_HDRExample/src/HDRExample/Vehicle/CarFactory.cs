@@ -73,6 +73,10 @@ namespace HDRExample.Vehicle
         /// type must already exist before that type's first player car is built.
         /// </summary>
         public static Dictionary<CarType, SceneObject[]> PlayerWheels = new Dictionary<CarType, SceneObject[]>();
+        /// <summary>
+        /// Same as PlayerWheels, but for the second local player's cars.
+        /// </summary>
+        public static Dictionary<CarType, SceneObject[]> PlayerWheels2 = new Dictionary<CarType, SceneObject[]>();
 
         /// <summary>
         /// The single special car. It is built once and never cloned, so at most one can be in the
@@ -397,8 +401,9 @@ namespace HDRExample.Vehicle
                         Application.SunBurn.ObjectManager.Submit(wheel);
                     }
                     break;
-                // The second player shares PlayerWheels with the first player, so both can look up
-                // the same type's wheel slots. No position sender is attached for this player.
+                // The second player's car is built through PlayerWheels too, but its wheels are
+                // kept in PlayerWheels2, so the first player's car of the same type keeps its own.
+                // No position sender is attached for this player.
                 case ControllerType.Player2:
                     #region Management
 
@@ -408,7 +413,11 @@ namespace HDRExample.Vehicle
                     }
                     else
                     {
+                        SceneObject[] wheels = PlayerWheels[props.car];
+                        PlayerWheels[props.car] = new SceneObject[4];
                         MakePlayerCar(ref props, ref CarInstance);
+                        PlayerWheels2.Add(props.car, PlayerWheels[props.car]);
+                        PlayerWheels[props.car] = wheels;
 
                         PlayerCars2.Add(props.car, CarInstance);
                     }
@@ -433,7 +442,7 @@ namespace HDRExample.Vehicle
                     }
 
                     Application.SunBurn.ObjectManager.Submit(CarInstance);
-                    foreach (var wheel in PlayerWheels[props.car])
+                    foreach (var wheel in PlayerWheels2[props.car])
                     {
                         Application.SunBurn.ObjectManager.Submit(wheel);
                     }

@@ -45,7 +45,7 @@ namespace HDRExample.Vehicle
             set { _offset = value; off = Matrix.CreateTranslation(_offset); }
         }
 
-        private Matrix off;  // Offset matrix. Recreated only when offset changes.
+        private Matrix off = Matrix.Identity;  // Offset matrix. Recreated only when offset changes.
 
         protected TrackManager TrackManager;
 
@@ -97,6 +97,7 @@ namespace HDRExample.Vehicle
                 this.TrackManager = null;
 
                 entity.Components.Remove<BEPUBoxTrigger>();
+                ((ObjectManager)manager).Remove(entity);
                 entity = null;
             }
         }
@@ -125,6 +126,7 @@ namespace HDRExample.Vehicle
             // _offset.
             SerializationHelper.DeserializeField(ref _dimensions, info, "_dimensions", false);
             SerializationHelper.DeserializeField(ref _offset, info, "_offset", true);
+            off = Matrix.CreateTranslation(_offset);
         }
 
         /// <summary>

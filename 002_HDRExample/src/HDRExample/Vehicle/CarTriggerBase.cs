@@ -24,9 +24,9 @@ namespace HDRExample.Vehicle
     {
 
         /// <summary>
-        /// Translation matrix for Offset, rebuilt each time Offset is set.
+        /// Translation matrix for Offset, rebuilt each time Offset is set or read back.
         /// </summary>
-        protected Matrix off;
+        protected Matrix off = Matrix.Identity;
 
         [EditorProperty(true, MajorGrouping = 20, MinorGrouping = 1, ControlType = ControlType.NumberPad)]
         [EditorNumberPadOptions(2, 0, 99999, 0.1f)]
@@ -118,8 +118,10 @@ namespace HDRExample.Vehicle
             base.OnRemovedFromManager(manager);
             if (manager is ObjectManager)
             {
+                TrackManager.carSensors.Remove(this);
                 TrackManager = null;
                 entity.Components.Remove<BEPUBoxTrigger>();
+                ((ObjectManager)manager).Remove(entity);
                 // From here on entity is null, so OnUpdate must not run until the component is
                 // submitted again.
                 entity = null;
@@ -133,6 +135,7 @@ namespace HDRExample.Vehicle
             // The key names must match those written in GetObjectData.
             SerializationHelper.DeserializeField(ref _dimensions, info, "_dimensions", false);
             SerializationHelper.DeserializeField(ref _offset, info, "_offset", true);
+            off = Matrix.CreateTranslation(_offset);
         }
 
         public override void GetObjectData(SerializationInfo info, StreamingContext context)

@@ -92,6 +92,8 @@ namespace HDRExample.Vehicle
         {
             base.OnRemovedFromParentObject();
             trackmanager = null;
+            // Made when the component was added; a new one is made if it is added again.
+            instance.Dispose();
         }
 
         public override void OnUpdate(GameTime gametime)

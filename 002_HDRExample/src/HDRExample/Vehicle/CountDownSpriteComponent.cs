@@ -65,6 +65,12 @@ namespace HDRExample.Vehicle
         {
             base.OnRemovedFromManager(manager);
             this.trackmanager = null;
+            // Updates stop here, so a countdown still on screen is taken off now.
+            if (screenAdded)
+            {
+                this.gui.RemoveScreen(this.screen);
+                screenAdded = false;
+            }
         }
 
         public override void OnRemovedFromParentObject()

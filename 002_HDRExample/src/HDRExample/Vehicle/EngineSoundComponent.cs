@@ -117,6 +117,21 @@ namespace HDRExample.Vehicle
             controller = null;
         }
 
+        /// <summary>
+        /// The instances made when the component was added are released; adding it again makes new ones.
+        /// </summary>
+        public override void OnRemovedFromParentObject()
+        {
+            base.OnRemovedFromParentObject();
+            Fi.Dispose();
+            Li.Dispose();
+            if (Di != null)
+            {
+                Di.Dispose();
+                Ei.Dispose();
+            }
+        }
+
         public override void OnUpdate(GameTime gametime)
         {
             base.OnUpdate(gametime);
@@ -163,7 +178,7 @@ namespace HDRExample.Vehicle
             emitter.Forward = ParentObject.World.Forward;
             emitter.Up = ParentObject.World.Up;
             listener.Forward = camera.TargetPosition - camera.Position;
-            listener.Forward.Normalize();
+            listener.Forward = Vector3.Normalize(listener.Forward);
             // Speed is split into gear-like bands, and each band ramps p from 0 to 1. For example,
             // 60 falls in the 45 to 75 band, giving (60-45)/30 = 0.5. Above 100 the value is
             // clamped to 1.

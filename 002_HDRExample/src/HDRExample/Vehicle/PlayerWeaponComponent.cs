@@ -196,6 +196,10 @@ namespace HDRExample.Vehicle
                     }
                 }
             }
+            // Outside firing the pad is still followed, so a press from then is not taken for
+            // a release later.
+            else
+                previousinput = GamePad.GetState(HDRGame.Player2);
         }
     }
 }

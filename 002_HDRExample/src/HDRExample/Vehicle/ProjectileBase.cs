@@ -53,7 +53,7 @@ namespace HDRExample.Vehicle
             }
             // Moves forward a quarter unit per elapsed millisecond, about 4 units in a 16 ms
             // frame.
-            ParentObject.World *= Matrix.CreateTranslation(ParentObject.World.Forward * (gametime.ElapsedGameTime.Milliseconds / 4));
+            ParentObject.World *= Matrix.CreateTranslation(ParentObject.World.Forward * (gametime.ElapsedGameTime.Milliseconds / 4f));
             trigger.World = ParentObject.World;
         }
 

@@ -149,9 +149,7 @@ namespace HDRExample.Vehicle
             // 0.6 back from the car as it turns.
             ParentObject.World = offset * Parent.World;   
 
-            // Milliseconds is the millisecond component of the elapsed time, so a frame lasting a
-            // second or more subtracts less than its full length.
-            lifespan -= gametime.ElapsedGameTime.Milliseconds;
+            lifespan -= (float)gametime.ElapsedGameTime.TotalMilliseconds;
             if (lifespan < 0)
             {
                 // The trigger leaves the list before the entity is removed, so collisions after

@@ -34,6 +34,7 @@ namespace HDRExample.Vehicle
             base.OnRemovedFromParentObject();
             this.vehicle = null;
             this.controller = null;
+            this.firstupdate = true;
         }
 
         #endregion

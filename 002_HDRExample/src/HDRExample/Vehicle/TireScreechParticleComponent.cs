@@ -107,6 +107,9 @@ namespace HDRExample.Vehicle
                     instance.Stop();
                 }
                 isPlaying = false;
+                // The trigger and the smoke stop with the wheel.
+                Application.SunBurn.ObjectManager.Remove(trigger);
+                system.Effect.Emitters[0].Enabled = false;
             }
         }
 

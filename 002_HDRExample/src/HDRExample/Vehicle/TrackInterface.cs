@@ -270,13 +270,13 @@ namespace HDRExample.Vehicle
         public override void OnUpdate(GameTime gametime)
         {
             base.OnUpdate(gametime);
-            // MoveId changes when the parent is moved, so the nodes are rebuilt. The wall nodes
-            // are not recalculated here, so the new nodes still interpolate between the walls from
-            // the old placement.
+            // MoveId changes when the parent is moved, so the walls and then the nodes are rebuilt
+            // at the new placement.
             if (ParentObject.MoveId != moveid)
             {
                 moveid = ParentObject.MoveId;
                 firstupdate = true;
+                CalculateWallNodes();
                 InstantiateNode(Lane_Merge.Lane_Merge_Zero);
                 InstantiateNode(Lane_Merge.Lane_Merge_One);
                 InstantiateNode(Lane_Merge.Lane_Merge_Two);

@@ -1274,10 +1274,7 @@ namespace HDRExample.Vehicle
 
 							if (!RacePaused && RaceStatus == RaceTrackManager_RaceStatus.Racing)
 							{
-                                // Milliseconds is only the milliseconds part of the elapsed
-                                // TimeSpan. A frame of one second or more loses its whole seconds
-                                // here.
-                                competitor.CurrentLapTime += gametime.ElapsedGameTime.Milliseconds / 1000.0f;
+                                competitor.CurrentLapTime += (float)gametime.ElapsedGameTime.TotalSeconds;
 							}
 						}
 					}

@@ -42,10 +42,13 @@ namespace HDRExample.Vehicle
 
         /// <summary>
         /// Stores a captured weapon as the next one to fire. It replaces whatever was held and
-        /// restarts the timer, even while another power-up is active.
+        /// restarts the timer; a power-up still active is ended first, as on removal, so a
+        /// horsepower boost gives its wheel forces back.
         /// </summary>
         public virtual void AbsorbWeapon(Weapons weapontype)
         {   
+            activetimer = 10000;
+            UpdateWeapons(new GameTime());
             CurrentWeaponState = WeaponState.Ready;
             CurrentWeapon = weapontype;
             activetimer = 0;
@@ -93,7 +96,7 @@ namespace HDRExample.Vehicle
         /// reset-lap and the invert effects, 5000 ms for shield and absorb, 6000 ms for horsepower
         /// and any other value. Does nothing unless the state is Active.
         /// </summary>
-        private void UpdateWeapons(GameTime time)
+        protected void UpdateWeapons(GameTime time)
         {
             if (CurrentWeaponState == WeaponState.Active)
             {
@@ -327,10 +330,13 @@ namespace HDRExample.Vehicle
         /// <summary>
         /// Replays a remote weapon. time is how far the effect has already run, in ms. It seeds
         /// activetimer so the effect expires on the same schedule as the sender's. The horsepower
-        /// boost here is not reported back to the network.
+        /// boost here is not reported back to the network. A replayed power-up still active is
+        /// ended first, so a boost is given back before the next weapon replaces it.
         /// </summary>
         public void SetWeapon(Weapons weapon, int time, Matrix world)
         {
+            activetimer = 10000;
+            UpdateWeapons(new GameTime());
             CurrentWeapon = weapon;
             activetimer = time;
             CurrentWeaponState = WeaponState.Active;

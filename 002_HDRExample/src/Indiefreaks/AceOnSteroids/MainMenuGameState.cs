@@ -89,7 +89,12 @@ namespace Indiefreaks.AceOnSteroids
                 SunBurn.LightManager.Unload();
                 SunBurn.Clear();
 
-                ClearMemory();
+                // Before ShowMenu has run (the title, or the wait for the save device) there is no
+                // menu to clear.
+                if (_mainMenuLayer != null)
+                    ClearMemory();
+                spritebatch.Dispose();
+                spritebatch = null;
 
                 ISessionManager sessionManager = Application.SunBurn.GetManager<ISessionManager>(true);
                 // Handlers are removed before the new state is loaded. Otherwise this instance
@@ -116,6 +121,9 @@ namespace Indiefreaks.AceOnSteroids
             // the screen has gone black.
             Timer.Create(1f, false, delegate(Timer tick)
             {
+				// A sign-out during the fade has already torn this menu down.
+				if (!playersignedin)
+					return;
 				Application.SunBurn.GetManager<ISessionManager>(true).PlayerLogoff -= PlayerLogOff;
 			
                 SunBurn.GetManager<IGuiManager>(true).Clear();
@@ -241,7 +249,9 @@ namespace Indiefreaks.AceOnSteroids
             // The one-second wait lets the press-start blink finish before the menu appears.
             Timer.Create(1f, false, delegate(Timer waitingForStartBlinkToEnd)
             {
-                ShowMenu();
+                // A sign-out during the wait has already brought back a fresh title.
+                if (playersignedin)
+                    ShowMenu();
             });
         }
         
@@ -282,6 +292,9 @@ namespace Indiefreaks.AceOnSteroids
             // while the screen is black.
             Timer.Create(1f, false, delegate(Timer tick)
             {
+				// A sign-out during the fade has already torn this menu down.
+				if (!playersignedin)
+					return;
 				Application.SunBurn.GetManager<ISessionManager>(true).PlayerLogoff -= PlayerLogOff;
 			
                 SunBurn.GetManager<IGuiManager>(true).Clear();
@@ -545,13 +558,15 @@ namespace Indiefreaks.AceOnSteroids
                             if (GamePad.GetState((PlayerIndex)i).IsButtonDown(Buttons.Start))
                             {
                                 HDRGame.Player2 = (PlayerIndex)i;
-                                // Setting this flag stops the loop on later frames, so only one
-                                // single-player session is created for the two-player pick.
+                                // Setting this flag stops the loop on later frames and the break
+                                // stops it on this one, so only one single-player session is
+                                // created for the two-player pick.
                                 player2selected = true;
                                 _mainMenuLayer._quickRaceMenu.ClearMemory();
                                 // Creating the session raises SessionCreated. OnSessionCreated
                                 // then tears down this state and moves to track selection.
                                 Application.SunBurn.GetManager<ISessionManager>(true).CreateSinglePlayerSession();
+                                break;
                             }
                         }
                     }

@@ -253,7 +253,7 @@ namespace HDRExample.LiveSessions.Live
                                 // Adds half the round trip as the one-way delay; for example a
                                 // host clock of 5000 and a 80 ms round trip sets the clock to
                                 // 5040.
-                                NetWorkClock = _packetReader.ReadInt32() + sender.RoundtripTime.Milliseconds / 2; //time it takes to send is roundtriptime / 2
+                                NetWorkClock = _packetReader.ReadInt32() + (int)sender.RoundtripTime.TotalMilliseconds / 2; //time it takes to send is roundtriptime / 2
                                 // Only answers once the level is loaded, because the host waits
                                 // for this reply before announcing the start.
                                 if (Status == GameStatus.LevelLoaded) //ready to send sychnronized clock time

@@ -95,6 +95,9 @@ namespace Indiefreaks.AceOnSteroids.Layers
 
         public void UnloadContent(IContentCatalogue catalogue)
         {
+            // Taken off the GUI and off the login event, so a later login finds nothing unloaded.
+            Application.SunBurn.GetManager<IGuiManager>().RemoveScreen(_pressStartScreen);
+            RemovePlayerLogin();
             _pressStartScreen = null;
             _pressStartLabel = null;
             _clickSound = null;
