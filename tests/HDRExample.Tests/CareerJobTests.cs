@@ -80,7 +80,7 @@ namespace HDRExample.Tests
         [Fact, Order(820)]
         public void J7_SigningOutOnTheStandingsLeavesNoScreenWaitingForTheNextSession()
         {
-            RaceManager races = EnterCareer();
+            EnterCareer();
             string gamertag = _game.Get(() => SignedInGamer.SignedInGamers[PlayerIndex.One].Gamertag);
             _game.WaitForText("START");
             _game.Press(GameHarness.A);
@@ -97,11 +97,7 @@ namespace HDRExample.Tests
             }
             finally
             {
-                _game.Do(() =>
-                {
-                    if (SignedInGamer.SignedInGamers[PlayerIndex.One] == null)
-                        SignedInGamer.SignIn(PlayerIndex.One, gamertag);
-                });
+                _game.SignInAgain(gamertag);
             }
             _game.ToMainMenu();
             _game.ForgetCareer();

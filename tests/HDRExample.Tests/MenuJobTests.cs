@@ -509,11 +509,7 @@ namespace HDRExample.Tests
             }
             finally
             {
-                _game.Do(() =>
-                {
-                    if (SignedInGamer.SignedInGamers[PlayerIndex.One] == null)
-                        SignedInGamer.SignIn(PlayerIndex.One, gamertag);
-                });
+                _game.SignInAgain(gamertag);
                 _game.ForgetCareer();
             }
         }
@@ -549,11 +545,7 @@ namespace HDRExample.Tests
             }
             finally
             {
-                _game.Do(() =>
-                {
-                    if (SignedInGamer.SignedInGamers[PlayerIndex.One] == null)
-                        SignedInGamer.SignIn(PlayerIndex.One, gamertag);
-                });
+                _game.SignInAgain(gamertag);
             }
             _game.ToMainMenu();
         }

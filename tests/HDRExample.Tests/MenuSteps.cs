@@ -4,6 +4,8 @@ using GTAttack.Core;
 using HDRExample.Screens;
 using HDRExample.Vehicle;
 using Indiefreaks.AceOnSteroids.Layers;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
 namespace HDRExample.Tests
@@ -73,6 +75,16 @@ namespace HDRExample.Tests
             if (deleteSave && Directory.Exists(game.DataFolder))
                 foreach (string file in Directory.GetFiles(game.DataFolder, "*", SearchOption.AllDirectories))
                     File.Delete(file);
+        }
+
+        /// <summary> Signs player one in again with that gamertag, unless a test left them signed in. </summary>
+        public static void SignInAgain(this GameHarness game, string gamertag)
+        {
+            game.Do(() =>
+            {
+                if (SignedInGamer.SignedInGamers[PlayerIndex.One] == null)
+                    SignedInGamer.SignIn(PlayerIndex.One, gamertag);
+            });
         }
 
         /// <summary> A non-public field of the active game state. </summary>

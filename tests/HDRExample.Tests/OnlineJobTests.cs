@@ -125,11 +125,7 @@ namespace HDRExample.Tests
             }
             finally
             {
-                _game.Do(() =>
-                {
-                    if (SignedInGamer.SignedInGamers[PlayerIndex.One] == null)
-                        SignedInGamer.SignIn(PlayerIndex.One, gamertag);
-                });
+                _game.SignInAgain(gamertag);
                 Guide.SimulateTrialMode = true;
             }
             _game.ToMainMenu();
