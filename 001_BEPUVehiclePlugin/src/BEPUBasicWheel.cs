@@ -11,7 +11,6 @@ using SynapseGaming.LightingSystem.Editor;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Serialization;
 using SynapseGaming.LightingSystem.Core;
-using SSE = SynapseGaming.LightingSystem.Rendering.SceneEntity;
 
 namespace BEPUVehiclePlugin
 {
@@ -278,17 +277,11 @@ namespace BEPUVehiclePlugin
         /// </summary>
         protected override void InitializeWheel()
         {
-            Vector3 attachmentPoint;
-            Matrix vehicleWorld = VehicleComponent.ParentObject.World;
-            Matrix vehicleScale = ((SSE)VehicleComponent.ParentObject).WorldToObject;
-            vehicleWorld.Up.Normalize();
-
             // Half the wheel mesh's local bounding-box height. For example, a box from Y = -0.4 to
             // Y = 0.4 gives a vector of length 0.4 pointing down.
             Vector3 springDown = Vector3.Down * (ObjectBoundingBox.Max.Y - ObjectBoundingBox.Min.Y) / 2;
 
             //Create the wheel shape first.
-            attachmentPoint = LocalAttachmentPoint;
             // Moving the half-height through the wheel's world matrix and then taking away the
             // translation leaves only rotation and scale. Its length is the radius in world size,
             // so a uniform scale of 2 turns 0.4 into 0.8.
@@ -298,7 +291,7 @@ namespace BEPUVehiclePlugin
             _WheelShape = CreateWheelShape(localRadius, Matrix.Identity);
             // The suspension always points straight down in the vehicle's local space and hangs
             // from LocalAttachmentPoint, which AddWheel sets.
-            _Suspension = new WheelSuspension(_SuspensionProperties.StiffnessConstant, _SuspensionProperties.DampingConstant, Vector3.Down, _SuspensionProperties.RestLength, attachmentPoint);
+            _Suspension = new WheelSuspension(_SuspensionProperties.StiffnessConstant, _SuspensionProperties.DampingConstant, Vector3.Down, _SuspensionProperties.RestLength, LocalAttachmentPoint);
             _Motor = new WheelDrivingMotor(_DrivingMotorProperties.GripFriction, _DrivingMotorProperties.MaximumForwardForce, _DrivingMotorProperties.MaximumBackwardForce);
             _Brake = new WheelBrake(_WheelBrakeProperties.KineticBrakingFrictionCoefficient, _WheelBrakeProperties.StaticBrakingFrictionCoefficient, _WheelBrakeProperties.RollingFrictionCoefficient);
             _SlidingFriction = new WheelSlidingFriction(_SlidingFrictionProperties.KineticCoefficient, _SlidingFrictionProperties.StaticCoefficient);
