@@ -68,8 +68,7 @@ namespace Indiefreaks.AceOnSteroids.Layers
             _loadingImage.Rotation += (float)gameTime.ElapsedGameTime.TotalSeconds * 10;
             // Wrapping to [0, 2π) keeps the accumulated angle small. At 10 rad/s the icon turns
             // once about every 0.63 s.
-            float max = 2 * MathHelper.Pi;
-            _loadingImage.Rotation = _loadingImage.Rotation % max;
+            _loadingImage.Rotation = _loadingImage.Rotation % MathHelper.TwoPi;
 
             // Progress bar fills up with loading progress
             _progressBarImage.Scale = new Vector2((Application.GameState.LoadingPercentage / 100f) * (_loadingImage.X - 50), 10);
