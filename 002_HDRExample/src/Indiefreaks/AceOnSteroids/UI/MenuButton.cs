@@ -21,16 +21,16 @@ namespace Indiefreaks.AceOnSteroids.UI
         SoundEffectInstance _focusSoundInstance;
         bool loseFocusOnClick = true;
         /// <summary>
-        /// focus true means a click plays a sound, blinks for 1 s, then raises Clicked; false
-        /// raises Clicked at once and keeps the parent focused.
+        /// loseFocusOnClick true means a click plays a sound, blinks for 1 s, then raises Clicked;
+        /// false raises Clicked at once and keeps the parent focused.
         /// </summary>
-        public MenuButton(string text, bool focus)
+        public MenuButton(string text, bool loseFocusOnClick)
             : base("Fonts/GuiFont", text)
         {
             Selected = new ButtonSkin("Images/MenuItemBackground", "Fonts/GuiFont") { TextColor = NormalColor };
             Normal.TextColor = NormalColor;
 
-            loseFocusOnClick = focus;
+            this.loseFocusOnClick = loseFocusOnClick;
         }
 
         public override void ClearMemory()
