@@ -60,19 +60,19 @@ namespace HDRExample.Vehicle
             // In Live races the network manager is also fetched, so each fired weapon can be sent
             // to remote players. In other modes networkcomponent stays null and every
             // RegisterWeapon call is skipped.
-            trackmanager = (TrackManager)Application.SunBurn.GetManager<TrackManager>(true);
+            trackmanager = Application.SunBurn.GetManager<TrackManager>(true);
             if (HDRGame.gameType == Indiefreaks.AceOnSteroids.GameType.Live)
             {
-                networkcomponent = (HDRExample.LiveSessions.Live.GamePlayNetworkManager)Application.SunBurn.GetManager<HDRExample.LiveSessions.Live.GamePlayNetworkManager>(true);
+                networkcomponent = Application.SunBurn.GetManager<HDRExample.LiveSessions.Live.GamePlayNetworkManager>(true);
             }
             // The controller is looked up in order: AI driver, then player, then ghost. Only the
             // last lookup is required, so an entity must carry at least one of the three.
-            controller = (RaceDriverAbstractController)ParentObject.Components.GetComponent<GI_RaceDriverAIController>(false);
+            controller = ParentObject.Components.GetComponent<GI_RaceDriverAIController>(false);
             if (controller == null)
-                controller = (RaceDriverAbstractController)ParentObject.Components.GetComponent<PlayerControl>(false);
+                controller = ParentObject.Components.GetComponent<PlayerControl>(false);
             if (controller == null)
-                controller = (RaceDriverAbstractController)ParentObject.Components.GetComponent<GhostInputController>(true);
-            activetimer = (float)0;
+                controller = ParentObject.Components.GetComponent<GhostInputController>(true);
+            activetimer = 0;
             CurrentWeaponState = WeaponState.None;
 
         }
@@ -102,7 +102,7 @@ namespace HDRExample.Vehicle
             {
                 // Milliseconds is only the millisecond component of the elapsed span, so a single
                 // frame longer than a second adds less than its full length.
-                activetimer += (float)time.ElapsedGameTime.Milliseconds;
+                activetimer += time.ElapsedGameTime.Milliseconds;
                 switch (CurrentWeapon)
                 {
                     case Weapons.Cannon:
@@ -200,7 +200,7 @@ namespace HDRExample.Vehicle
                 break;
             case Weapons.Shield:
                 SceneEntity shield = ShieldComponent.getInstance(trackmanager.GetCompetitorInfo(controller.TrackManagerID).GetGameManagerID());
-                shield.World = ((IMovableObject)ParentObject).World;
+                shield.World = ParentObject.World;
                 shield.Components.GetComponent<ShieldComponent>(true).Parent = ParentObject;
                 shield.UpdateType = UpdateType.Scripted;
                 Application.SunBurn.ObjectManager.Submit(shield);
@@ -212,7 +212,7 @@ namespace HDRExample.Vehicle
                 resetlap.UpdateType = UpdateType.Scripted;
                 // The shot spawns 10 units ahead along the car's forward vector. The mine below is
                 // placed 7 units behind.
-                resetlap.World = ((IMovableObject)ParentObject).World * Matrix.CreateTranslation(((IMovableObject)ParentObject).World.Forward*10);
+                resetlap.World = ParentObject.World * Matrix.CreateTranslation(ParentObject.World.Forward*10);
                 Application.SunBurn.ObjectManager.Submit(resetlap);
                 if (networkcomponent != null)
                     networkcomponent.RegisterWeapon(CurrentWeapon, resetlap.World);
@@ -220,7 +220,7 @@ namespace HDRExample.Vehicle
             case Weapons.Absorb:
                 SceneEntity absorb = AbsorbComponent.getInstance(trackmanager.GetCompetitorInfo(controller.TrackManagerID).GetGameManagerID());
                 absorb.UpdateType = UpdateType.Scripted;
-                absorb.World = ((IMovableObject)ParentObject).World;
+                absorb.World = ParentObject.World;
                 absorb.Components.GetComponent<AbsorbComponent>(true).Parent = ParentObject;
                 Application.SunBurn.ObjectManager.Submit(absorb);
                 if (networkcomponent != null)
@@ -229,7 +229,7 @@ namespace HDRExample.Vehicle
             case Weapons.Mine:
                 SceneEntity mine = MineParticleComponent.getInstance(trackmanager.GetCompetitorInfo(controller.TrackManagerID).GetGameManagerID());
                 mine.UpdateType = UpdateType.Scripted;
-                mine.World = ((IMovableObject)ParentObject).World * Matrix.CreateTranslation(((IMovableObject)ParentObject).World.Backward*7);
+                mine.World = ParentObject.World * Matrix.CreateTranslation(ParentObject.World.Backward*7);
                 Application.SunBurn.ObjectManager.Submit(mine);
                 if (networkcomponent != null)
                     networkcomponent.RegisterWeapon(CurrentWeapon, mine.World);
@@ -247,7 +247,7 @@ namespace HDRExample.Vehicle
             case Weapons.InvertView:
                 SceneEntity invert = InvertViewParticleComponent.getInstance(trackmanager.GetCompetitorInfo(controller.TrackManagerID).GetGameManagerID());
                 invert.UpdateType = UpdateType.Scripted;
-                invert.World = ((IMovableObject)ParentObject).World * Matrix.CreateTranslation(((IMovableObject)ParentObject).World.Forward * 10);
+                invert.World = ParentObject.World * Matrix.CreateTranslation(ParentObject.World.Forward * 10);
                 Application.SunBurn.ObjectManager.Submit(invert);
                 if (networkcomponent != null)
                     networkcomponent.RegisterWeapon(CurrentWeapon, invert.World);
@@ -255,7 +255,7 @@ namespace HDRExample.Vehicle
             case Weapons.InvertControls:
                 SceneEntity invertcontrols = InvertControlsParticleComponent.getInstance(trackmanager.GetCompetitorInfo(controller.TrackManagerID).GetGameManagerID());
                 invertcontrols.UpdateType = UpdateType.Scripted;
-                invertcontrols.World = ((IMovableObject)ParentObject).World * Matrix.CreateTranslation(((IMovableObject)ParentObject).World.Forward * 10);
+                invertcontrols.World = ParentObject.World * Matrix.CreateTranslation(ParentObject.World.Forward * 10);
                 Application.SunBurn.ObjectManager.Submit(invertcontrols);
                 if (networkcomponent != null)
                     networkcomponent.RegisterWeapon(CurrentWeapon, invertcontrols.World);
@@ -263,7 +263,7 @@ namespace HDRExample.Vehicle
             default:
                 SceneEntity cannon = CannonParticleComponent.getInstance(trackmanager.GetCompetitorInfo(controller.TrackManagerID).GetGameManagerID());
                 cannon.UpdateType = UpdateType.Scripted;
-                cannon.World = ((IMovableObject)ParentObject).World * Matrix.CreateTranslation(((IMovableObject)ParentObject).World.Forward * 10);
+                cannon.World = ParentObject.World * Matrix.CreateTranslation(ParentObject.World.Forward * 10);
                 Application.SunBurn.ObjectManager.Submit(cannon);
                 if (networkcomponent != null)
                     networkcomponent.RegisterWeapon(CurrentWeapon, cannon.World);
@@ -351,7 +351,7 @@ namespace HDRExample.Vehicle
                     break;
                 case Weapons.Shield:
                     SceneEntity shield = ShieldComponent.getInstance(trackmanager.GetCompetitorInfo(controller.TrackManagerID).GetGameManagerID());
-                    shield.World = ((IMovableObject)ParentObject).World;
+                    shield.World = ParentObject.World;
                     shield.Components.GetComponent<ShieldComponent>(true).Parent = ParentObject;
                     shield.Components.GetComponent<ShieldComponent>(true).DeltaTime = time;
                     shield.UpdateType = UpdateType.Scripted;
@@ -370,7 +370,7 @@ namespace HDRExample.Vehicle
                     break;
                 case Weapons.Absorb:
                     SceneEntity absorb = AbsorbComponent.getInstance(trackmanager.GetCompetitorInfo(controller.TrackManagerID).GetGameManagerID());
-                    absorb.World = ((IMovableObject)ParentObject).World;
+                    absorb.World = ParentObject.World;
                     absorb.Components.GetComponent<AbsorbComponent>(true).Parent = ParentObject;
                     absorb.Components.GetComponent<AbsorbComponent>(true).DeltaTime = time;
                     absorb.UpdateType = UpdateType.Scripted;
