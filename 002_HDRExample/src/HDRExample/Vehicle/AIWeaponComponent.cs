@@ -67,7 +67,7 @@ namespace HDRExample.Vehicle
         }
         public void RegisterFrontThreat(RaceDriverAbstractController other)
         {
-            frontthreat = (SceneObject)(object)other.ParentObject;
+            frontthreat = (SceneObject)other.ParentObject;
         }
 
         public void UnRegisterFrontThreat(RaceDriverAbstractController other)

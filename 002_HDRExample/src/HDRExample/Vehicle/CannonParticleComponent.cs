@@ -118,7 +118,7 @@ namespace HDRExample.Vehicle
                 // toward positive X, Y and Z.
                 Random r = new Random();
                 impulse = new Vector3((float)r.NextDouble() * 100000, (float)r.NextDouble() * 100000, (float)r.NextDouble() * 100000);
-                (cont.ParentObject.Components.GetComponent<BEPUPlugin.Components.BEPUBox>(true).PhysicsEntity as BEPUphysics.Entities.Entity).ApplyLinearImpulse(ref impulse);
+                cont.ParentObject.Components.GetComponent<BEPUPlugin.Components.BEPUBox>(true).PhysicsEntity.ApplyLinearImpulse(ref impulse);
 
                 PlayerControl control = cont.ParentObject.Components.GetComponent<PlayerControl>(false);
                 if (control != null)
