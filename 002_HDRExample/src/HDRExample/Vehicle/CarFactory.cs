@@ -488,8 +488,6 @@ namespace HDRExample.Vehicle
                         // Enzo wheels are placed 2 units up before they are attached to the
                         // vehicle.
                         wheel.World = Matrix.CreateTranslation(0.0f, 2.0f, 0.0f);
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         // The wheel is attached first. The attachment point is then set again by
                         // wheel name, so a wheel whose name does not match keeps its prefab point.
@@ -542,8 +540,6 @@ namespace HDRExample.Vehicle
                     for (int i = 1; i < atilogGroup.Entities.Count; i++)
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)atilogGroup.Entities[i];
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -585,8 +581,6 @@ namespace HDRExample.Vehicle
                     for (int i = 1; i < ligaGroup.Entities.Count; i++)
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)ligaGroup.Entities[i];
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -628,8 +622,6 @@ namespace HDRExample.Vehicle
                     for (int i = 1; i < mumatiGroup.Entities.Count; i++)
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)mumatiGroup.Entities[i];
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -673,8 +665,6 @@ namespace HDRExample.Vehicle
                     for (int i = 1; i < pakasGroup.Entities.Count; i++)
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)pakasGroup.Entities[i];
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -716,8 +706,6 @@ namespace HDRExample.Vehicle
                     for (int i = 1; i < paraloGroup.Entities.Count; i++)
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)paraloGroup.Entities[i];
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -780,8 +768,6 @@ namespace HDRExample.Vehicle
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)enzoGroup.Entities[i];
                         wheel.World = Matrix.CreateTranslation(0.0f, 2.0f, 0.0f);
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -823,8 +809,6 @@ namespace HDRExample.Vehicle
                     for (int i = 1; i < atilogGroup.Entities.Count; i++)
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)atilogGroup.Entities[i];
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -864,8 +848,6 @@ namespace HDRExample.Vehicle
                     for (int i = 1; i < ligaGroup.Entities.Count; i++)
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)ligaGroup.Entities[i];
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -905,8 +887,6 @@ namespace HDRExample.Vehicle
                     for (int i = 1; i < mumatiGroup.Entities.Count; i++)
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)mumatiGroup.Entities[i];
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -946,8 +926,6 @@ namespace HDRExample.Vehicle
                     for (int i = 1; i < pakasGroup.Entities.Count; i++)
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)pakasGroup.Entities[i];
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -987,8 +965,6 @@ namespace HDRExample.Vehicle
                     for (int i = 1; i < paraloGroup.Entities.Count; i++)
                     {
                         BEPUBasicWheel wheel = (BEPUBasicWheel)paraloGroup.Entities[i];
-                        Vector3 temp = wheel.LocalAttachmentPoint;
-                        float temp2 = wheel.SuspensionRestLength;
 
                         vehicle.AddWheel(wheel);
                         wheel.Components.Add(new TireScreechParticleComponent());
@@ -1076,7 +1052,6 @@ namespace HDRExample.Vehicle
                 for (int i = 1; i < Sira.Entities.Count; i++)
                 {
                     sirawheels[(i - 1)] = (BEPUBasicWheel)Sira.Entities[i];
-                    float temp = sirawheels[(i - 1)].SuspensionRestLength;
                     vehicle.AddWheel(sirawheels[(i - 1)]);
 
                     if (sirawheels[(i - 1)].Name == "FLS")
