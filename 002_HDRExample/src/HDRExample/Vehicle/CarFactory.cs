@@ -1127,8 +1127,7 @@ namespace HDRExample.Vehicle
             if (CarFactory.Enzo == null)
             {
                 var obj = HDRGame.ContentRepository.LoadPrefab("Enzo");
-                var enzoGroup = (SceneEntityGroup)obj.CreateObject();
-                CarFactory.Enzo = enzoGroup;
+                CarFactory.Enzo = (SceneEntityGroup)obj.CreateObject();
                 return Enzo.Clone();
             }
             return Enzo.Clone();
@@ -1139,8 +1138,7 @@ namespace HDRExample.Vehicle
             if (CarFactory.Atilog == null)
             {
                 var obj = HDRGame.ContentRepository.LoadPrefab("Atilog");
-                var atilogGroup = (SceneEntityGroup)obj.CreateObject();
-                CarFactory.Atilog = atilogGroup;
+                CarFactory.Atilog = (SceneEntityGroup)obj.CreateObject();
                 return Atilog.Clone();
             }
             return Atilog.Clone();
@@ -1151,8 +1149,7 @@ namespace HDRExample.Vehicle
             if (CarFactory.Liga == null)
             {
                 var obj = HDRGame.ContentRepository.LoadPrefab("Liga");
-                var ligaGroup = (SceneEntityGroup)obj.CreateObject();
-                CarFactory.Liga = ligaGroup;
+                CarFactory.Liga = (SceneEntityGroup)obj.CreateObject();
                 return Liga.Clone();
             }
             return Liga.Clone();
@@ -1163,8 +1160,7 @@ namespace HDRExample.Vehicle
             if (CarFactory.Mumati == null)
             {
                 var obj = HDRGame.ContentRepository.LoadPrefab("Mumati");
-                var mumatiGroup = (SceneEntityGroup)obj.CreateObject();
-                CarFactory.Mumati = mumatiGroup;
+                CarFactory.Mumati = (SceneEntityGroup)obj.CreateObject();
                 return Mumati.Clone();
             }
             return Mumati.Clone();
@@ -1175,8 +1171,7 @@ namespace HDRExample.Vehicle
             if (CarFactory.Pakas == null)
             {
                 var obj = HDRGame.ContentRepository.LoadPrefab("Pakas");
-                var pakasGroup = (SceneEntityGroup)obj.CreateObject();
-                CarFactory.Pakas = pakasGroup;
+                CarFactory.Pakas = (SceneEntityGroup)obj.CreateObject();
                 return Pakas.Clone();
             }
             return Pakas.Clone();
@@ -1187,8 +1182,7 @@ namespace HDRExample.Vehicle
             if (CarFactory.Paralo == null)
             {
                 var obj = HDRGame.ContentRepository.LoadPrefab("Paralo");
-                var paraloGroup = (SceneEntityGroup)obj.CreateObject();
-                CarFactory.Paralo = paraloGroup;
+                CarFactory.Paralo = (SceneEntityGroup)obj.CreateObject();
                 return Paralo.Clone();
             }
             return Paralo.Clone();
