@@ -180,19 +180,19 @@ namespace HDRExample.Vehicle
                         if (AbsorbList[i] == e.ParentComponent)
                         {
                             // The owner's AI weapon is tried before the player weapon.
-                            WeaponComponent key = AbsorbList[i].ParentObject.Components.GetComponent<AbsorbComponent>(true).Parent.Components.GetComponent<AIWeaponComponent>(false);
-                            if (key == null)
+                            WeaponComponent ownerweapon = AbsorbList[i].ParentObject.Components.GetComponent<AbsorbComponent>(true).Parent.Components.GetComponent<AIWeaponComponent>(false);
+                            if (ownerweapon == null)
                             {
-                                key = AbsorbList[i].ParentObject.Components.GetComponent<AbsorbComponent>(true).Parent.Components.GetComponent<PlayerWeaponComponent>(false);
+                                ownerweapon = AbsorbList[i].ParentObject.Components.GetComponent<AbsorbComponent>(true).Parent.Components.GetComponent<PlayerWeaponComponent>(false);
                             }
                             // An owner with neither weapon still counts as an absorb, but the
                             // block keeps its lifespan and no weapon moves.
-                            if (key == null)
+                            if (ownerweapon == null)
                             {
                                 return true;
                             }
                             AbsorbList[i].ParentObject.Components.GetComponent<AbsorbComponent>(true).lifespan = 0;
-                            key.AbsorbWeapon(weapontype);
+                            ownerweapon.AbsorbWeapon(weapontype);
                             // Only the first matching block is handled.
                             return true;
                         }
