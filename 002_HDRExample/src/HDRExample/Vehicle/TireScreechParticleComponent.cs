@@ -33,7 +33,7 @@ namespace HDRExample.Vehicle
 
         private TrackManager trackmanager;
 
-        Vector3 temp = Vector3.Zero;
+        Vector3 direction = Vector3.Zero;
         public TireScreechParticleComponent()
         {
             trigger = new ParticleTrigger();
@@ -120,28 +120,28 @@ namespace HDRExample.Vehicle
             trigger.World = ParentObject.World * translation;
 
             //controls when particle system should be enabled
-            temp = rigid.LinearVelocity;
+            direction = rigid.LinearVelocity;
             // Squared speed: 1500 corresponds to about 38.7 units/s.
-            float velocityMagnitude = temp.LengthSquared();
+            float speedSquared = direction.LengthSquared();
             // At rest this produces NaN. The speed test below already rejects that case.
-            temp.Normalize();
-            // Cosine between the travel direction and the chassis forward. |test| < 0.9995 means
+            direction.Normalize();
+            // Cosine between the travel direction and the chassis forward. |cosine| < 0.9995 means
             // more than about 1.8 degrees off the forward/backward axis, which counts as sliding.
-            float test = Vector3.Dot(temp, rigid.ParentObject.World.Forward);
+            float cosine = Vector3.Dot(direction, rigid.ParentObject.World.Forward);
 
             //HIGH MAGICAL NUMBAH
-            if (velocityMagnitude > 1500 && test < 0.9995f && test > -0.9995f && (ParentObject as BEPUWheel).Wheel.HasSupport && !trackmanager.RacePaused)
+            if (speedSquared > 1500 && cosine < 0.9995f && cosine > -0.9995f && (ParentObject as BEPUWheel).Wheel.HasSupport && !trackmanager.RacePaused)
             {
                 //enable particle system
                 system.Effect.Emitters[0].Enabled = true;
 
                 emitter.Position = ParentObject.World.Translation;
                 listener.Position = camera.Position;
-                Vector3 temp   = listener.Position - emitter.Position;
+                Vector3 dist   = listener.Position - emitter.Position;
 
                 // 5625 is 75 squared. Beyond 75 units from the camera, only the sound stops; smoke
                 // stays enabled because Enabled was set above.
-                if (temp.LengthSquared() > 5625)
+                if (dist.LengthSquared() > 5625)
                 {
                     if (isPlaying)
                     {
