@@ -348,13 +348,13 @@ namespace HDRExample.LiveSessions.Live
                                 Screens.LobbyGameState.LobbyInstance.SetCar(sender.Id, (CarType)selectedCar);
                             break;
                         case MessageTypes.RaceInfo:
-                            byte selectedCarId = _packetReader.ReadByte();
-                            byte numberOfLaps = _packetReader.ReadByte();
-                            byte pokerHand = _packetReader.ReadByte();
-                            byte gameStyle = _packetReader.ReadByte();
+                            byte raceStyle = _packetReader.ReadByte();
+                            byte laps = _packetReader.ReadByte();
+                            byte points = _packetReader.ReadByte();
+                            byte track = _packetReader.ReadByte();
 
                             if (Screens.LobbyGameState.LobbyInstance != null)
-                                Screens.LobbyGameState.LobbyInstance.SetRaceInfo(selectedCarId, numberOfLaps, pokerHand, gameStyle);
+                                Screens.LobbyGameState.LobbyInstance.SetRaceInfo(raceStyle, laps, points, track);
                             break;
                         case MessageTypes.CardScore:
                             int ghostScore = _packetReader.ReadInt32();
