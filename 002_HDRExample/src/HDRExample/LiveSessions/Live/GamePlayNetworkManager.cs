@@ -229,8 +229,7 @@ namespace HDRExample.LiveSessions.Live
                 while (local.IsDataAvailable)
                 {
                     local.ReceiveData(_packetReader, out sender);
-                    byte type = _packetReader.ReadByte();
-                    MessageTypes messagetype = (MessageTypes)type;
+                    MessageTypes messagetype = (MessageTypes)_packetReader.ReadByte();
                     switch (messagetype)
                     {
                         case MessageTypes.DummySend:
@@ -304,7 +303,7 @@ namespace HDRExample.LiveSessions.Live
                             Weapons weaponType = (Weapons)_packetReader.ReadByte();
                             Matrix weaponworld = _packetReader.ReadMatrix();
                             GhostWeaponComponent ghostWeapon;
-                            if (GhostWeapons != null && GhostWeapons.TryGetValue((int)sender.Id, out ghostWeapon))
+                            if (GhostWeapons != null && GhostWeapons.TryGetValue(sender.Id, out ghostWeapon))
                                 ghostWeapon.SetWeapon(weaponType, ghosttime, weaponworld);
                             break;
                         case MessageTypes.LevelLoaded:
@@ -336,7 +335,7 @@ namespace HDRExample.LiveSessions.Live
                             }
                             break;
                         case MessageTypes.CarSelect:
-                            int selectedCar = (int)_packetReader.ReadByte();
+                            int selectedCar = _packetReader.ReadByte();
                             // Overwrites an earlier choice so only the latest selection per gamer
                             // is kept.
                             if (cars.ContainsKey(sender.Id))
