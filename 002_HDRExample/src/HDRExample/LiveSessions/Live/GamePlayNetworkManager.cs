@@ -67,7 +67,7 @@ namespace HDRExample.LiveSessions.Live
         /// called before the game has started.
         /// </summary>
         private Dictionary<int, GhostInputController> GhostControllers;//keys are network ids
-        private Dictionary<int, PositionReceiverComponent> PositionController;//keys are network ids
+        private Dictionary<int, PositionReceiverComponent> PositionReceivers;//keys are network ids
         private Dictionary<int, GhostCardComponent> CardComponents;//keys are network ids
         private Dictionary<int, GhostWeaponComponent> GhostWeapons;//keys are network ids
         /// <summary>
@@ -190,7 +190,7 @@ namespace HDRExample.LiveSessions.Live
                 NetToLocal = new Dictionary<int, int>();
                 LocalToNet = new Dictionary<int, int>();
                 GhostControllers = new Dictionary<int, GhostInputController>();
-                PositionController = new Dictionary<int, PositionReceiverComponent>();
+                PositionReceivers = new Dictionary<int, PositionReceiverComponent>();
                 GhostWeapons = new Dictionary<int, GhostWeaponComponent>();
                 if (HDRGame.raceStyle == RaceStyle.Poker)
                     CardComponents = new Dictionary<int, GhostCardComponent>();
@@ -293,7 +293,7 @@ namespace HDRExample.LiveSessions.Live
                             Vector3 remoteLinear = _packetReader.ReadVector3();
                             Vector3 remoteAngular = _packetReader.ReadVector3();
                             PositionReceiverComponent positionReceiver;
-                            if (PositionController != null && PositionController.TryGetValue(remoteid, out positionReceiver))
+                            if (PositionReceivers != null && PositionReceivers.TryGetValue(remoteid, out positionReceiver))
                                 positionReceiver.UpdateEntity(remotetime, remoteWorld, remoteLinear, remoteAngular);
                             break;
                         case MessageTypes.ActivateWeapon:
@@ -376,7 +376,7 @@ namespace HDRExample.LiveSessions.Live
 
         public void Submit(int id, PositionReceiverComponent component)
         {
-            PositionController.Add(id, component);
+            PositionReceivers.Add(id, component);
         }
 
         public void Submit(int id, GhostCardComponent component)
@@ -545,13 +545,13 @@ namespace HDRExample.LiveSessions.Live
                             {
                                 //synchronize clocks with all other players by sending them the time
                                 synchclocksent = true;
-                                foreach (NetworkGamer remotegamers in LiveSessionManager._networkSession.RemoteGamers)
+                                foreach (NetworkGamer remotegamer in LiveSessionManager._networkSession.RemoteGamers)
                                 {
                                     if (LiveSessionManager._networkSession.LocalGamers.Count > 0)
                                     {
                                         _packetWriter.Write((byte)MessageTypes.SynchClockSend);
                                         _packetWriter.Write(NetWorkClock);
-                                        LiveSessionManager._networkSession.LocalGamers[0].SendData(_packetWriter, SendDataOptions.Reliable, remotegamers);
+                                        LiveSessionManager._networkSession.LocalGamers[0].SendData(_packetWriter, SendDataOptions.Reliable, remotegamer);
                                     }
                                 }
                             }
