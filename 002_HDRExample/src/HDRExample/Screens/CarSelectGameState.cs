@@ -357,15 +357,15 @@ namespace HDRExample.Screens
                     }
                     // Read directly from GamePad, not from the session. Player two is addressed by
                     // HDRGame.Player2 rather than a logical player.
-                    GamePadState Previous = GamePad.GetState(HDRGame.Player2);
+                    GamePadState current2 = GamePad.GetState(HDRGame.Player2);
                     if (playersignedin && SessionManager.GetIdentifiedPlayer(LogicalPlayerIndex.One) != null)
                     {
                         // Player two is handled only while the pad is connected. A disconnected
                         // pad leaves firstupdate2 true, so the race can't start in split screen.
-                        if (HDRGame.useSplitScreen && !back && this.firstupdate2 && Previous.IsConnected)
+                        if (HDRGame.useSplitScreen && !back && this.firstupdate2 && current2.IsConnected)
                         {
 
-                            if (previous2.IsButtonDown(Buttons.DPadRight) && Previous.IsButtonUp(Buttons.DPadRight))
+                            if (previous2.IsButtonDown(Buttons.DPadRight) && current2.IsButtonUp(Buttons.DPadRight))
                             {
 
                                 Car2++;
@@ -374,7 +374,7 @@ namespace HDRExample.Screens
                                 targetlook2 = new Vector3((Car2 * -10), -6.7f, 0);
                             }
 
-                            else if (previous2.IsButtonDown(Buttons.DPadLeft) && Previous.IsButtonUp(Buttons.DPadLeft))
+                            else if (previous2.IsButtonDown(Buttons.DPadLeft) && current2.IsButtonUp(Buttons.DPadLeft))
                             {
                                 Car2--;
                                 if (Car2 < 0)
@@ -383,7 +383,7 @@ namespace HDRExample.Screens
                                 targetlook2 = new Vector3((Car2 * -10), -6.7f, 0);
                             }
 
-                            else if (previous2.IsButtonDown(Buttons.A) && Previous.IsButtonUp(Buttons.A))
+                            else if (previous2.IsButtonDown(Buttons.A) && current2.IsButtonUp(Buttons.A))
                             {
                                 if (this.firstupdate2)
                                 {
@@ -391,7 +391,7 @@ namespace HDRExample.Screens
                                     HDRGame.Car2 = (CarType)Car2;
                                 }
                             }
-                            else if (previous2.IsButtonDown(Buttons.B) && Previous.IsButtonUp(Buttons.B))
+                            else if (previous2.IsButtonDown(Buttons.B) && current2.IsButtonUp(Buttons.B))
                             {
                                 if (!back)
                                 {
@@ -415,7 +415,7 @@ namespace HDRExample.Screens
                     {
                         // Stored only in split screen, so previous2 always holds last frame's
                         // player-two state for release detection.
-                        previous2 = Previous;
+                        previous2 = current2;
                         camera2.TargetPosition = Vector3.Lerp(camera2.TargetPosition, this.targetlook2, .03f);
                         camera2.Position = Vector3.Lerp(camera2.Position, this.targetposition2, .03f);
                     }
