@@ -80,8 +80,8 @@ namespace HDRExample.Screens
         /// Stays true until player one confirms or backs out. Once false, player one's input is
         /// ignored and the race or previous screen gets loaded.
         /// </summary>
-        bool firstupdate = true;
-        bool firstupdate2 = true;
+        bool choosing = true;
+        bool choosing2 = true;
 
         /// <summary>
         /// Cleared by PlayerLogOff so Update stops touching the session and the scene after
@@ -311,7 +311,7 @@ namespace HDRExample.Screens
 
                 if (!back)
                 {
-                    if (this.firstupdate)
+                    if (this.choosing)
                     {
                         PlayerInput playerInput = SessionManager.GetIdentifiedPlayer(LogicalPlayerIndex.One).Input;
                         // IsReleased fires once per press, so holding the D-pad moves only one
@@ -338,17 +338,17 @@ namespace HDRExample.Screens
 
                         else if (playerInput.Buttons.A.IsReleased)
                         {
-                            if (this.firstupdate)
+                            if (this.choosing)
                             {
-                                this.firstupdate = false;
+                                this.choosing = false;
                                 HDRGame.Car = (CarType)Car;
                             }
                         }
                         else if (playerInput.Buttons.B.IsReleased)
                         {
-                            if (firstupdate)
+                            if (choosing)
                             {
-                                firstupdate = false;
+                                choosing = false;
                                 back = true;
                                 LoadPrevious();
 
@@ -361,8 +361,8 @@ namespace HDRExample.Screens
                     if (playersignedin && SessionManager.GetIdentifiedPlayer(LogicalPlayerIndex.One) != null)
                     {
                         // Player two is handled only while the pad is connected. A disconnected
-                        // pad leaves firstupdate2 true, so the race can't start in split screen.
-                        if (HDRGame.useSplitScreen && !back && this.firstupdate2 && current2.IsConnected)
+                        // pad leaves choosing2 true, so the race can't start in split screen.
+                        if (HDRGame.useSplitScreen && !back && this.choosing2 && current2.IsConnected)
                         {
 
                             if (previous2.IsButtonDown(Buttons.DPadRight) && current2.IsButtonUp(Buttons.DPadRight))
@@ -385,9 +385,9 @@ namespace HDRExample.Screens
 
                             else if (previous2.IsButtonDown(Buttons.A) && current2.IsButtonUp(Buttons.A))
                             {
-                                if (this.firstupdate2)
+                                if (this.choosing2)
                                 {
-                                    this.firstupdate2 = false;
+                                    this.choosing2 = false;
                                     HDRGame.Car2 = (CarType)Car2;
                                 }
                             }
@@ -395,9 +395,9 @@ namespace HDRExample.Screens
                             {
                                 if (!back)
                                 {
-                                    if (this.firstupdate2)
+                                    if (this.choosing2)
                                     {
-                                        this.firstupdate2 = false;
+                                        this.choosing2 = false;
                                         back = true;
                                         LoadPrevious();
 
@@ -422,7 +422,7 @@ namespace HDRExample.Screens
                     // Single player starts as soon as player one confirms. Split screen needs both
                     // players confirmed. The !back check keeps a back-out from also starting the
                     // race.
-                    if ((!HDRGame.useSplitScreen && !firstupdate && !back) || (!firstupdate && !firstupdate2 && !back))
+                    if ((!HDRGame.useSplitScreen && !choosing && !back) || (!choosing && !choosing2 && !back))
                     {
 
                         back = true;
