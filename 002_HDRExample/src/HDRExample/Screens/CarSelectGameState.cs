@@ -558,9 +558,7 @@ namespace HDRExample.Screens
                 this.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
                 // Centres the car name horizontally 100 pixels below the back-buffer centre. The
                 // title below uses a fixed 640, half of the 1280 width.
-                Vector2 temp = new Vector2(viewportCenterX - (font.MeasureString(this.carnames[Car]).X / 2), viewportCenterY + 100);
-
-                this.spriteBatch.DrawString(font, carnames[Car], temp, Color.Red);
+                this.spriteBatch.DrawString(font, carnames[Car], new Vector2(viewportCenterX - (font.MeasureString(this.carnames[Car]).X / 2), viewportCenterY + 100), Color.Red);
                 this.spriteBatch.DrawString(title, DialogueText, new Vector2(640 - (title.MeasureString(DialogueText).X / 2), 150), Color.White);
                 this.spriteBatch.End();
                 if (HDRGame.useSplitScreen)
@@ -577,9 +575,7 @@ namespace HDRExample.Screens
                 RenderSky(this.camera2.SceneState);
                 SunBurn.RenderManager.Render();
                 this.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
-                Vector2 temp = new Vector2(viewportCenterX - (font.MeasureString(this.carnames[Car2]).X / 2), viewportCenterY + 100);
-
-                this.spriteBatch.DrawString(font, carnames[Car2], temp, Color.Red);
+                this.spriteBatch.DrawString(font, carnames[Car2], new Vector2(viewportCenterX - (font.MeasureString(this.carnames[Car2]).X / 2), viewportCenterY + 100), Color.Red);
                 this.spriteBatch.DrawString(title, DialogueText, new Vector2(640 - (title.MeasureString(DialogueText).X / 2), 150), Color.White);
                 this.spriteBatch.End();
                 this.drawtop = true;
