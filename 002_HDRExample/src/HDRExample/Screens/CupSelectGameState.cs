@@ -120,7 +120,7 @@ namespace HDRExample.Screens
             this.environment = HDRGame.ContentRepository.Load<SceneEnvironment>("Environment/Environment");
             // The far plane is the environment's visible distance. The projection rebuilt in
             // Update uses the same values.
-            this.camera = new TargetCamera3D((float)Application.GraphicsDevice.Viewport.AspectRatio, MathHelper.ToRadians(70f), 0.1f, this.environment.VisibleDistance)
+            this.camera = new TargetCamera3D(Application.GraphicsDevice.Viewport.AspectRatio, MathHelper.ToRadians(70f), 0.1f, this.environment.VisibleDistance)
             {
                 SceneEnvironment = this.environment
             };
@@ -477,8 +477,8 @@ namespace HDRExample.Screens
                     {
                         // At 60 fps amount is 0.05, so a 10-pixel offset turns 10 × 0.05 × 1.5 =
                         // 0.75 degrees.
-                        this.viewRotation.X += MathHelper.ToRadians(((float)(centerX - mouse.X)) * amount * 1.5f);
-                        this.viewRotation.Y -= MathHelper.ToRadians(((float)(centerY - mouse.Y)) * amount * 1.5f);
+                        this.viewRotation.X += MathHelper.ToRadians((centerX - mouse.X) * amount * 1.5f);
+                        this.viewRotation.Y -= MathHelper.ToRadians((centerY - mouse.Y) * amount * 1.5f);
                     }
                     else
                     {
