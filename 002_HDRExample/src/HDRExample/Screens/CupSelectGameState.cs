@@ -451,7 +451,7 @@ namespace HDRExample.Screens
                 MouseState mouse = Mouse.GetState();
                 float elapsedGameTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
                 float amount = 3 * elapsedGameTime;
-                float moveAmount = elapsedGameTime * 100f;
+                float moveAmount = elapsedGameTime * moveScale;
                 if (gamePad.IsConnected)
                 {
                     amount *= 1f - (gamePad.Triggers.Right * 0.5f);
