@@ -408,10 +408,10 @@ namespace HDRExample.Screens
                 {
                     Application.GraphicsDevice.SamplerStates[i] = SamplerState.PointClamp;
                 }
-                Matrix idmatrix = camera.ViewMatrix;
+                Matrix view = camera.ViewMatrix;
                 // Dropping the translation keeps the sky centred on the camera, so it never gets
                 // closer as the camera moves.
-                idmatrix.Translation = Vector3.Zero;
+                view.Translation = Vector3.Zero;
                 foreach (ModelMesh mesh in this.skybox.Meshes)
                 {
                     foreach (Effect effect in mesh.Effects)
@@ -423,7 +423,7 @@ namespace HDRExample.Screens
                             BasicEffect basicEffect = effect as BasicEffect;
                             basicEffect.LightingEnabled = false;
                             basicEffect.DiffuseColor = new Vector3(1f, 1f, 1f);
-                            basicEffect.View = idmatrix;
+                            basicEffect.View = view;
                             basicEffect.World = this.skyboxWorld;
                             basicEffect.Projection = camera.ProjectionMatrix;
                         }
@@ -541,9 +541,9 @@ namespace HDRExample.Screens
         /// </summary>
         private Matrix GetViewMatrix()
         {
-            Matrix matrix = Matrix.CreateFromYawPitchRoll(this.viewRotation.X, this.viewRotation.Y, this.viewRotation.Z);
-            Vector3 vector = this.viewPosition + Vector3.Transform(Vector3.Backward, matrix);
-            return Matrix.CreateLookAt(this.viewPosition, vector, Vector3.Up);
+            Matrix rotation = Matrix.CreateFromYawPitchRoll(this.viewRotation.X, this.viewRotation.Y, this.viewRotation.Z);
+            Vector3 target = this.viewPosition + Vector3.Transform(Vector3.Backward, rotation);
+            return Matrix.CreateLookAt(this.viewPosition, target, Vector3.Up);
         }
 
         public void ShowPauseMenu()
