@@ -50,7 +50,7 @@ namespace HDRExample.Screens
         private Matrix projection = Matrix.Identity;
         private Matrix skyboxWorld = Matrix.Identity;
         private RaceManager manager;
-        private bool firstupdate = true;
+        private bool choosing = true;
 
         SelectCupMenu selectcupmenu;
         ContinueCupMenu continuemenu;
@@ -202,7 +202,7 @@ namespace HDRExample.Screens
             continuemenu.restartbutton.Clicked -= new EventHandler(this.OnCupRestart);
             selectcupmenu.startbutton.Clicked -= new EventHandler(this.OnSelectCup);
             // Also stops B from queuing a second teardown during the fade.
-            firstupdate = false;
+            choosing = false;
             // The cup is taken now, so a D-pad press during the fade cannot change it.
             Cups cup = (Cups)Cup;
             //Reset the cup to continue to a value that matches no cup, so the restarted cup starts fresh.
@@ -234,7 +234,7 @@ namespace HDRExample.Screens
             continuemenu.continuebutton.Clicked -= new EventHandler(this.OnSelectCup);
             continuemenu.restartbutton.Clicked -= new EventHandler(this.OnCupRestart);
             selectcupmenu.startbutton.Clicked -= new EventHandler(this.OnSelectCup);
-            firstupdate = false;
+            choosing = false;
             Cups cup = (Cups)Cup;
 
             GTAttack.Core.Application.SunBurn.GetManager<ISessionManager>(true).PlayerLogoff -= new EventHandler<IdentifiedPlayerEventArgs>(this.PlayerLogOff);
@@ -313,11 +313,11 @@ namespace HDRExample.Screens
                         targetposition = new Vector3(Cup * -2, 0, -3);
                         targetlook = new Vector3(Cup * -2, 0, 0);
                     }
-                    else if (PInput.Buttons.B.IsReleased && firstupdate)
+                    else if (PInput.Buttons.B.IsReleased && choosing)
                     {
                         // Cleared on the first B press so a second press during the fade cannot
                         // queue another teardown.
-                        firstupdate = false;
+                        choosing = false;
                         // The cup menus' clicks are unhooked too, so START cannot queue another.
                         continuemenu.continuebutton.Clicked -= new EventHandler(this.OnSelectCup);
                         continuemenu.restartbutton.Clicked -= new EventHandler(this.OnCupRestart);
