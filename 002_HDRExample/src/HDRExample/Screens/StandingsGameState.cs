@@ -20,7 +20,7 @@ namespace HDRExample.Screens
 		private RaceManager racemanager;
 		private SpriteFont font;
 		private Texture2D backdrop;
-		private bool firstupdate = true;
+		private bool firstrelease = true;
 		private bool playersignedin = true;
 
 		public StandingsGameState() : base( "Race Results", Application.Instance, 1280, 720, DetailPreference.High,
@@ -47,9 +47,9 @@ namespace HDRExample.Screens
 					{
 						// Acts only on the first A release, since the sprite batch is disposed
 						// right after and Draw then stops drawing.
-						if ( firstupdate )
+						if ( firstrelease )
 						{
-							firstupdate = false;
+							firstrelease = false;
 
 							MediaPlayer.Stop();
 
