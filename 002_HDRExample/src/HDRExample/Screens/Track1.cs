@@ -288,15 +288,15 @@ namespace HDRExample.Screens
 			trackmanager.Start(scene, laps);
 
 			// Setup camera to follow player
-			hull = trackmanager.PlayerCar.ParentObject.Components.GetComponent<BEPUBox>(true) as BEPUBox;
+			hull = trackmanager.PlayerCar.ParentObject.Components.GetComponent<BEPUBox>(true);
 			// The camera is aimed at the car right away, so the first frame does not look at the
 			// origin.
-			camera.TargetPosition = (hull.PhysicsEntity as Entity).Position;
+			camera.TargetPosition = hull.PhysicsEntity.Position;
 
             if (HDRGame.useSplitScreen)
             {
-                hull2 = trackmanager.PlayerCar2.ParentObject.Components.GetComponent<BEPUBox>(true) as BEPUBox;
-                camera2.TargetPosition = (hull2.PhysicsEntity as Entity).Position;
+                hull2 = trackmanager.PlayerCar2.ParentObject.Components.GetComponent<BEPUBox>(true);
+                camera2.TargetPosition = hull2.PhysicsEntity.Position;
             }
 
 			// UI stuff
@@ -418,7 +418,7 @@ namespace HDRExample.Screens
             {
                 if (HDRGame.raceStyle == RaceStyle.Battle || HDRGame.raceStyle == RaceStyle.Poker)
                 {
-                    camera.TargetPosition = (hull.PhysicsEntity as Entity).Position;
+                    camera.TargetPosition = hull.PhysicsEntity.Position;
                     // With inverted controls active, the camera turns upside down by flipping its
                     // up vector.
                     camera.Up = (trackmanager.PlayerCompetitor.Controller.IsInverted  ? -1 : 1) * Vector3.Up;
@@ -443,7 +443,7 @@ namespace HDRExample.Screens
                     }
                     if (HDRGame.useSplitScreen)
                     {
-                        camera2.TargetPosition = (hull2.PhysicsEntity as Entity).Position;
+                        camera2.TargetPosition = hull2.PhysicsEntity.Position;
                         camera2.Up = (trackmanager.PlayerCompetitor2.Controller.IsInverted ? -1 : 1) * Vector3.Up;
 
                         GamePadState gamepad = GamePad.GetState(HDRGame.Player2);
