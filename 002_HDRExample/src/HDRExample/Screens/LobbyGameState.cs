@@ -373,14 +373,14 @@ namespace HDRExample.Screens
         /// Sends this gamer's car to one newly joined gamer. When this machine is the host, it also
         /// sends the race settings to every remote gamer.
         /// </summary>
-        private void SendCurrentInfo(NetworkGamer e)
+        private void SendCurrentInfo(NetworkGamer gamer)
         {
             if (LiveSessionManager._networkSession.LocalGamers.Count > 0)
             {
                 // Car packet layout: packet type byte, then the car index as a byte (0..5).
                 writer.Write((byte)MessageTypes.CarSelect);
                 writer.Write((byte)carcounter);
-                LiveSessionManager._networkSession.LocalGamers[0].SendData(writer, SendDataOptions.ReliableInOrder, e);
+                LiveSessionManager._networkSession.LocalGamers[0].SendData(writer, SendDataOptions.ReliableInOrder, gamer);
             }
             if (LiveSessionManager._networkSession.IsHost)
             {
