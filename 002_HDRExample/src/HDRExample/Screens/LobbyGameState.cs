@@ -486,8 +486,8 @@ namespace HDRExample.Screens
                         raceselect.lapspointsbutton.InputRight -= OnLapsIncrease;
                         raceselect.racetypebutton.InputLeft -= OnRaceTypeDecrease;
                         raceselect.racetypebutton.InputRight -= OnRaceTypeIncrease;
-                        raceselect.track.InputLeft -= OnTrackDecrease;
-                        raceselect.track.InputRight -= OnTrackIncrease;
+                        raceselect.trackbutton.InputLeft -= OnTrackDecrease;
+                        raceselect.trackbutton.InputRight -= OnTrackIncrease;
                         buttonsscreen.IsVisible = true;
                         namesscreen.IsVisible = true;
                         raceselect.IsVisible = false;
@@ -568,8 +568,8 @@ namespace HDRExample.Screens
                         raceselect.lapspointsbutton.InputRight += OnLapsIncrease;
                         raceselect.racetypebutton.InputLeft += OnRaceTypeDecrease;
                         raceselect.racetypebutton.InputRight += OnRaceTypeIncrease;
-                        raceselect.track.InputLeft += OnTrackDecrease;
-                        raceselect.track.InputRight += OnTrackIncrease;
+                        raceselect.trackbutton.InputLeft += OnTrackDecrease;
+                        raceselect.trackbutton.InputRight += OnTrackIncrease;
 
                     }
                 }
@@ -819,7 +819,7 @@ namespace HDRExample.Screens
         {
             raceselect.lapspointsbutton.CenterTextOnBackground();
             raceselect.racetypebutton.CenterTextOnBackground();
-            raceselect.track.CenterTextOnBackground();
+            raceselect.trackbutton.CenterTextOnBackground();
         }
 
         /// <summary>
@@ -941,7 +941,7 @@ namespace HDRExample.Screens
             track++;
             track %= 4;
             HDRGame.Track = track;
-            tracklabel.Text = raceselect.track.Text = SelectTrackGameState.tracknames[track];
+            tracklabel.Text = raceselect.trackbutton.Text = SelectTrackGameState.tracknames[track];
             SendRaceInfo();
             CenterText();
         }
@@ -954,7 +954,7 @@ namespace HDRExample.Screens
                 track = 3;
             }
             HDRGame.Track = track;
-            tracklabel.Text = raceselect.track.Text = SelectTrackGameState.tracknames[track];
+            tracklabel.Text = raceselect.trackbutton.Text = SelectTrackGameState.tracknames[track];
             SendRaceInfo();
             CenterText();
         }
@@ -998,7 +998,7 @@ namespace HDRExample.Screens
             HDRGame.raceStyle = (RaceStyle)racestyle;
             HDRGame.Track = track;
             HDRGame.Laps = laps + 1;
-            tracklabel.Text = raceselect.track.Text = SelectTrackGameState.tracknames[track];
+            tracklabel.Text = raceselect.trackbutton.Text = SelectTrackGameState.tracknames[track];
             switch ((RaceStyle)racestyle)
             {
                 case RaceStyle.Battle:

@@ -12,7 +12,7 @@ namespace HDRExample.UI.Menus
     {
         public MenuButton racetypebutton; 
         public MenuButton lapspointsbutton; 
-        public MenuButton track; 
+        public MenuButton trackbutton; 
 
         Image BButton;
         Label BLabel;
@@ -27,12 +27,12 @@ namespace HDRExample.UI.Menus
             lapspointsbutton.LoadContent(null, (HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2));
 
             // Starts on the first track name, so tracknames must not be empty.
-            track = new MenuButton(SelectTrackGameState.tracknames[0], false);
-            track.LoadContent(null, HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2);
+            trackbutton = new MenuButton(SelectTrackGameState.tracknames[0], false);
+            trackbutton.LoadContent(null, HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2);
 
             Add(racetypebutton);
             Add(lapspointsbutton);
-            Add(track);
+            Add(trackbutton);
 
 
             BButton = new Image("Images/ButtonB");
@@ -67,9 +67,9 @@ namespace HDRExample.UI.Menus
             lapspointsbutton.Y = 298;
             lapspointsbutton.CenterTextOnBackground();
 
-            track.X = 640 - (int)((track.Selected.BackgroundTexture.Width / 2));
-            track.Y = 346;
-            track.CenterTextOnBackground();
+            trackbutton.X = 640 - (int)((trackbutton.Selected.BackgroundTexture.Width / 2));
+            trackbutton.Y = 346;
+            trackbutton.CenterTextOnBackground();
         }
     }
 }
