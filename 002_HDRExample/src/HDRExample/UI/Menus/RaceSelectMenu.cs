@@ -58,16 +58,16 @@ namespace HDRExample.UI.Menus
         {
             // Centers each button on x = 640 from its selected background's width, e.g. width 300
             // gives X = 490. Needs the textures loaded in the constructor.
-            racetypebutton.X = 640 - (int)((racetypebutton.Selected.BackgroundTexture.Width / 2));
+            racetypebutton.X = 640 - (racetypebutton.Selected.BackgroundTexture.Width / 2);
             // Rows sit 48 apart: 250, 298, 346.
             racetypebutton.Y = 250;
             racetypebutton.CenterTextOnBackground();
 
-            lapspointsbutton.X = 640 - (int)((lapspointsbutton.Selected.BackgroundTexture.Width / 2));
+            lapspointsbutton.X = 640 - (lapspointsbutton.Selected.BackgroundTexture.Width / 2);
             lapspointsbutton.Y = 298;
             lapspointsbutton.CenterTextOnBackground();
 
-            trackbutton.X = 640 - (int)((trackbutton.Selected.BackgroundTexture.Width / 2));
+            trackbutton.X = 640 - (trackbutton.Selected.BackgroundTexture.Width / 2);
             trackbutton.Y = 346;
             trackbutton.CenterTextOnBackground();
         }
