@@ -25,18 +25,18 @@ namespace HDRExample.UI.Menus
         {
             // Lap count shown depends on race style: 3 by default, 5 for Elimination, 20 for
             // Poker.
-            string strs = "3";
+            string lapsText = "3";
             switch (HDRGame.raceStyle)
             {
                 case RaceStyle.Elimination:
-                    strs = "5";
+                    lapsText = "5";
                     break;
                 case RaceStyle.Poker:
-                    strs = "20";
+                    lapsText = "20";
                     break;
                 
             }
-            LapsButton = new MenuButton(strs, false);
+            LapsButton = new MenuButton(lapsText, false);
             // Each control loads from whichever content manager HDRGame.Use1 selects.
             LapsButton.LoadContent(null, HDRGame.Use1 ? HDRGame.CManager1 : HDRGame.CManager2);
             Add(LapsButton);
