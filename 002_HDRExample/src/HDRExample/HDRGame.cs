@@ -361,8 +361,8 @@ namespace HDRExample
                 cardsheet[i].Scale = new Vector2(0.02f, 0.067f);
                 cardsheet[i].LoadContent(null, Application.ContentManager);
                 // The cards are spaced by their scaled width plus 15. For a width of 20, X is 330,
-                // 365, 400, 435 and 470. The cast to int drops any fraction of the width.
-                cardsheet[i].X = 330+ (i)*(int)(cardsheet[i].Width +15);
+                // 365, 400, 435 and 470.
+                cardsheet[i].X = 330+ (i)*(cardsheet[i].Width +15);
                 cardsheet[i].Y = 460;
                 cardscreen.Add(cardsheet[i]);
             }
@@ -373,7 +373,7 @@ namespace HDRExample
             lock1.LoadContent(null, Application.ContentManager);
             // Uses a base of 310, not 330, so the lock sits 20 pixels left of where a sixth card
             // would go. With a width of 20 this gives X = 485.
-            lock1.X = 310 + (5) * (int)(cardsheet[0].Width + 15);
+            lock1.X = 310 + (5) * (cardsheet[0].Width + 15);
             lock1.Y = 460;
 
             cardscreen.Add(lock1);
@@ -399,7 +399,7 @@ namespace HDRExample
                 cardsheet2[i] = new ImageSheet("Images/CardSheet");
                 cardsheet2[i].Scale = new Vector2(0.02f, 0.067f);
                 cardsheet2[i].LoadContent(null, Application.ContentManager);
-                cardsheet2[i].X = 330 + (i) * (int)(cardsheet2[i].Width + 15);
+                cardsheet2[i].X = 330 + (i) * (cardsheet2[i].Width + 15);
                 cardsheet2[i].Y = 460;
                 cardscreen2.Add(cardsheet2[i]);
             }
@@ -408,7 +408,7 @@ namespace HDRExample
             lock2.Color = Color.Yellow;
             lock2.Scale = new Vector2(0.5f);
             lock2.LoadContent(null, Application.ContentManager);
-            lock2.X = 310 + (5) * (int)(cardsheet2[0].Width + 15);
+            lock2.X = 310 + (5) * (cardsheet2[0].Width + 15);
             lock2.Y = 460;
 
             cardscreen2.Add(lock2);
