@@ -493,18 +493,18 @@ namespace HDRExample.Vehicle
             for (int i = 0; i < TrackInterfaces.Count; i++)
             {
                 //calculate a plane to the track
-                TrackInterface current = (i == 0) ? TrackInterfaces[TrackInterfaces.Count - 1] : TrackInterfaces[i - 1];
-                TrackInterface previous = TrackInterfaces[i];
+                TrackInterface previous = (i == 0) ? TrackInterfaces[TrackInterfaces.Count - 1] : TrackInterfaces[i - 1];
+                TrackInterface current = TrackInterfaces[i];
 
                 //our direction vector
-                one.X = current.Direction.X;
+                one.X = previous.Direction.X;
                 one.Y = 0;
-                one.Z = current.Direction.Z;
+                one.Z = previous.Direction.Z;
 
                 one.Normalize();
 
                 //construct our plane
-				ConstructPlane( ref one, current.Owner.World.Translation, out frontPlane );
+				ConstructPlane( ref one, previous.Owner.World.Translation, out frontPlane );
 
                 //Test our position
                 float d;
@@ -514,32 +514,32 @@ namespace HDRExample.Vehicle
                 if (!(d < 0))
                 {
                     //test the other side
-                    two = new Vector3( previous.Direction.X, 0f, previous.Direction.Z );
+                    two = new Vector3( current.Direction.X, 0f, current.Direction.Z );
 
                     //our direction vector
-                    two.X = previous.Direction.X;
+                    two.X = current.Direction.X;
                     two.Y = 0;
-                    two.Z = previous.Direction.Z;
+                    two.Z = current.Direction.Z;
 
                     two.Normalize();
 
                     //construct our plane
-					ConstructPlane( ref two, previous.Owner.World.Translation, out backPlane );
+					ConstructPlane( ref two, current.Owner.World.Translation, out backPlane );
                     //Test our position
                     backPlane.DotCoordinate( ref pos, out d );
                     if (d <= 0)
                     {
                         //test the sides
                         //left node
-                        leftEdge.X = previous.LeftWallNode.X - current.LeftWallNode.X;
-                        leftEdge.Y = previous.LeftWallNode.Y - current.LeftWallNode.Y;
-                        leftEdge.Z = previous.LeftWallNode.Z - current.LeftWallNode.Z;
+                        leftEdge.X = current.LeftWallNode.X - previous.LeftWallNode.X;
+                        leftEdge.Y = current.LeftWallNode.Y - previous.LeftWallNode.Y;
+                        leftEdge.Z = current.LeftWallNode.Z - previous.LeftWallNode.Z;
 
                         Vector3.Cross( ref UP, ref leftEdge, out leftNormal );
 
                         leftNormal.Normalize();
 
-						ConstructPlane( ref leftNormal, current.LeftWallNode, out leftPlane );
+						ConstructPlane( ref leftNormal, previous.LeftWallNode, out leftPlane );
                         float e;
                         leftPlane.DotCoordinate( ref pos, out e );
 
@@ -548,14 +548,14 @@ namespace HDRExample.Vehicle
                         if (e <= 0)
                         {
                             //right node
-                            rightEdge.X = previous.RightWallNode.X - current.RightWallNode.X;
-                            rightEdge.Y = previous.RightWallNode.Y - current.RightWallNode.Y;
-                            rightEdge.Z = previous.RightWallNode.Z - current.RightWallNode.Z;
+                            rightEdge.X = current.RightWallNode.X - previous.RightWallNode.X;
+                            rightEdge.Y = current.RightWallNode.Y - previous.RightWallNode.Y;
+                            rightEdge.Z = current.RightWallNode.Z - previous.RightWallNode.Z;
 
                             Vector3.Cross( ref rightEdge, ref UP, out rightNormal );
                             rightNormal.Normalize();
 
-							ConstructPlane( ref rightNormal, current.RightWallNode, out rightPlane );
+							ConstructPlane( ref rightNormal, previous.RightWallNode, out rightPlane );
                             rightPlane.DotCoordinate( ref pos, out d );
 
                             if (d <= 0)
