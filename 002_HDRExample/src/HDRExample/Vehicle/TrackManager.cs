@@ -68,8 +68,8 @@ namespace HDRExample.Vehicle
             set { PauseRace(value); }
         }
 
-        Vector3 one = Vector3.Zero;
-        Vector3 two = Vector3.Zero;
+        Vector3 frontNormal = Vector3.Zero;
+        Vector3 backNormal = Vector3.Zero;
         Vector3 leftEdge = Vector3.Zero;
         Vector3 rightEdge = Vector3.Zero;
         Vector3 leftNormal = Vector3.Zero;
@@ -497,14 +497,14 @@ namespace HDRExample.Vehicle
                 TrackInterface current = TrackInterfaces[i];
 
                 //our direction vector
-                one.X = previous.Direction.X;
-                one.Y = 0;
-                one.Z = previous.Direction.Z;
+                frontNormal.X = previous.Direction.X;
+                frontNormal.Y = 0;
+                frontNormal.Z = previous.Direction.Z;
 
-                one.Normalize();
+                frontNormal.Normalize();
 
                 //construct our plane
-				ConstructPlane( ref one, previous.Owner.World.Translation, out frontPlane );
+				ConstructPlane( ref frontNormal, previous.Owner.World.Translation, out frontPlane );
 
                 //Test our position
                 float d;
@@ -514,17 +514,17 @@ namespace HDRExample.Vehicle
                 if (!(d < 0))
                 {
                     //test the other side
-                    two = new Vector3( current.Direction.X, 0f, current.Direction.Z );
+                    backNormal = new Vector3( current.Direction.X, 0f, current.Direction.Z );
 
                     //our direction vector
-                    two.X = current.Direction.X;
-                    two.Y = 0;
-                    two.Z = current.Direction.Z;
+                    backNormal.X = current.Direction.X;
+                    backNormal.Y = 0;
+                    backNormal.Z = current.Direction.Z;
 
-                    two.Normalize();
+                    backNormal.Normalize();
 
                     //construct our plane
-					ConstructPlane( ref two, current.Owner.World.Translation, out backPlane );
+					ConstructPlane( ref backNormal, current.Owner.World.Translation, out backPlane );
                     //Test our position
                     backPlane.DotCoordinate( ref pos, out d );
                     if (d <= 0)
