@@ -178,36 +178,36 @@ namespace HDRExample.Vehicle
 
             RaceStatus = RaceTrackManager_RaceStatus.GetReady;
 
-            CarProperties properties = new CarProperties();
-            CarProperties properties2 = new CarProperties();
-            CarProperties properties3 = new CarProperties();
-            CarProperties properties4 = new CarProperties();
-            properties.car = (HDRGame.Car);
-            properties.controller = ControllerType.Player;
+            CarProperties playerProperties = new CarProperties();
+            CarProperties aiProperties = new CarProperties();
+            CarProperties ghostProperties = new CarProperties();
+            CarProperties player2Properties = new CarProperties();
+            playerProperties.car = (HDRGame.Car);
+            playerProperties.controller = ControllerType.Player;
             if (HDRGame.gameType == GameType.SplitScreen)
             {
-                properties4.car = HDRGame.Car2;
-                properties4.controller = ControllerType.Player2;
+                player2Properties.car = HDRGame.Car2;
+                player2Properties.controller = ControllerType.Player2;
             }
 
             if (HDRGame.gameType == GameType.QuickRace || HDRGame.gameType==GameType.Career)
             {
-                properties2.car = CarType.Atilog;
-                properties2.controller = ControllerType.AI;
+                aiProperties.car = CarType.Atilog;
+                aiProperties.controller = ControllerType.AI;
             }
             else
             {
-                properties3.car = CarType.Atilog;
-                properties3.controller = ControllerType.Ghost;
+                ghostProperties.car = CarType.Atilog;
+                ghostProperties.controller = ControllerType.Ghost;
             }
 
    
-            SceneObject player = CarFactory.Get(properties);
+            SceneObject player = CarFactory.Get(playerProperties);
 
             SceneObject player2 = null;
             if (HDRGame.gameType == GameType.SplitScreen)
             {
-                player2 = CarFactory.Get(properties4);
+                player2 = CarFactory.Get(player2Properties);
             }
 
             SceneObject opponent;
@@ -237,15 +237,15 @@ namespace HDRExample.Vehicle
                 {
                     // Six car types exist, and picks are drawn until an unused one comes up, so
                     // three opponents never share a car. More than six picks would loop forever.
-                    int retval = r.Next(6);
-                    while (cars[(CarType)(retval)] == true)
+                    int cartype = r.Next(6);
+                    while (cars[(CarType)(cartype)] == true)
                     {
-                        retval = r.Next(6);
+                        cartype = r.Next(6);
                     }
-                    cars[(CarType)(retval)] = true;
+                    cars[(CarType)(cartype)] = true;
 
-                    properties2.car = (CarType)(retval);
-                    opponent = CarFactory.Get(properties2);
+                    aiProperties.car = (CarType)(cartype);
+                    opponent = CarFactory.Get(aiProperties);
 
                     // Every car is placed at its grid entity, then offset slightly up and 4.75
                     // units forward in that entity's frame.
@@ -318,8 +318,8 @@ namespace HDRExample.Vehicle
                     }
                     else
                     {
-                        properties3.car = networkmanager.getCar(i);
-                        SceneObject remote = CarFactory.Get( properties3 );
+                        ghostProperties.car = networkmanager.getCar(i);
+                        SceneObject remote = CarFactory.Get( ghostProperties );
                         competitor.Controller = remote.Components.GetComponent<GhostInputController>( true );
                         competitor.Controller.SetManagerID(i);
                         if (HDRGame.raceStyle == RaceStyle.Poker)
