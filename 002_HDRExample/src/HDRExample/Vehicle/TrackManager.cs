@@ -749,7 +749,7 @@ namespace HDRExample.Vehicle
 				    }
 			    }
 
-			    float bestlaptimesum = Single.PositiveInfinity;
+			    float fastestlaptime = Single.PositiveInfinity;
 
 			    for( i = 0; i < Competitors.Count; ++i )
 			    {
@@ -764,9 +764,9 @@ namespace HDRExample.Vehicle
 				    // The points test above must read the old value first.
 				    competitor.FinalPosition = i + 1;
 
-				    if( competitor.BestLapTime < bestlaptimesum && competitor.BestLapTime != 0 )
+				    if( competitor.BestLapTime < fastestlaptime && competitor.BestLapTime != 0 )
 				    {
-					    bestlaptimesum = competitor.BestLapTime;
+					    fastestlaptime = competitor.BestLapTime;
 				    }
 			    }
             }
