@@ -1126,18 +1126,18 @@ namespace HDRExample.Vehicle
 		/// </summary>
 		private float DistanceToLineSegment( Vector3 position, Vector3 seg1, Vector3 seg2 )
 		{
-			Vector3 normalizedseg = seg2 - seg1;
-			Vector3 pointAISeg1 = position - seg1;
+			Vector3 segment = seg2 - seg1;
+			Vector3 seg1ToPosition = position - seg1;
 
 			// The projection of the point onto the segment is clamped to its ends. t runs from 0
 			// at seg1 to 1 at seg2.
-			float dot = Vector3.Dot( pointAISeg1, normalizedseg );
+			float dot = Vector3.Dot( seg1ToPosition, segment );
 			if( dot <= 0 )
 			{
-				return pointAISeg1.Length();
+				return seg1ToPosition.Length();
 			}
 
-			float segdot = Vector3.Dot( normalizedseg, normalizedseg );
+			float segdot = Vector3.Dot( segment, segment );
 			if( segdot <= dot )
 			{
 				return Vector3.Distance( position, seg2 );
@@ -1145,7 +1145,7 @@ namespace HDRExample.Vehicle
 
 			float t = dot / segdot;
 
-			Vector3 pointOnSegment = seg1 + ( t * normalizedseg );
+			Vector3 pointOnSegment = seg1 + ( t * segment );
 			return Vector3.Distance( position, pointOnSegment );
 		}
 
