@@ -863,8 +863,7 @@ namespace HDRExample.Vehicle
 				{
 					float length;
 
-					Matrix prevOrientation = prev.Owner.World;
-                    length = Vector3.Distance(prevOrientation.Translation, cur.Owner.World.Translation);
+                    length = Vector3.Distance(prev.Owner.World.Translation, cur.Owner.World.Translation);
 					cur.SetTrackDistance( length + prev.GetTrackDistance());
 
                     if (i == TrackInterfaces.Count - 1)
@@ -1241,13 +1240,11 @@ namespace HDRExample.Vehicle
 						else
 						{
 							int ctarget = competitor.Controller.GetCurrentTarget();
-                            int ptarget;
 							TrackInterface current =  TrackInterfaces[ctarget ];
-						    TrackInterface previous =  TrackInterfaces[ ptarget = ctarget == 0 ? TrackInterfaces.Count - 1 : ctarget - 1 ];
+						    TrackInterface previous =  TrackInterfaces[ ctarget == 0 ? TrackInterfaces.Count - 1 : ctarget - 1 ];
 
                             float distance = previous.GetTrackDistance();
-                            Matrix currentOrientation = current.Owner.World;
-							Vector3 dd = currentOrientation.Translation - previous.Owner.World.Translation;
+							Vector3 dd = current.Owner.World.Translation - previous.Owner.World.Translation;
 							dd.Normalize();
 							// Progress inside a section is the car's offset from the previous
 							// interface, projected on the section direction and added to that
@@ -1266,8 +1263,7 @@ namespace HDRExample.Vehicle
 							{
 								// Lap 1 adds nothing because the first crossing starts the counted
 								// distance. Each later lap adds one whole TrackLength.
-								int pc = (competitor.CurrentLap - 1);
-								distance += pc * TrackLength;
+								distance += (competitor.CurrentLap - 1) * TrackLength;
 							}
 
 							competitor.TotalDistance = distance;
@@ -1410,14 +1406,11 @@ namespace HDRExample.Vehicle
                     ResetCar(id);
 
                     float distance = GetInterface(0).GetTrackDistance();
-                    Matrix currentOrientation = GetInterface(1).Owner.World;
-                    Vector3 dd = currentOrientation.Translation - GetInterface(0).Owner.World.Translation;
+                    Vector3 dd = GetInterface(1).Owner.World.Translation - GetInterface(0).Owner.World.Translation;
                     dd.Normalize();
                     distance += Vector3.Dot(dd, competitor.Controller.ParentObject.World.Translation - GetInterface(0).Owner.World.Translation);
 
-                    int tmp = competitor.CurrentLap - 1;
-
-                    distance += tmp * TrackLength;
+                    distance += (competitor.CurrentLap - 1) * TrackLength;
 
                     competitor.TotalDistance = distance;
                 }
