@@ -236,11 +236,7 @@ namespace HDRExample.Vehicle
                 return;
             }
 
-            float tar = tarNode.GetProcessedSpeed();
-
-            float dist = Vector3.Distance(tarNode.Position, CurrentPosition);
-
-            CurrentTargetSpeed = tar;
+            CurrentTargetSpeed = tarNode.GetProcessedSpeed();
         }
 
         /// <summary>
@@ -456,8 +452,7 @@ namespace HDRExample.Vehicle
             // The stored race line index is mapped to the matching node of the current interface.
             // The result indexes nodes directly.
             TempRLN = CurrentTarget.GetMatchingRaceLineNodeIndex(CurrRLN);
-            RaceTrackManager_RaceLineNode rLN = CurrentTarget.nodes[TempRLN];
-            ComputeTargetSpeed(rLN);
+            ComputeTargetSpeed(CurrentTarget.nodes[TempRLN]);
 
             
             // We are starting up, lets wait just a little bit more
