@@ -548,8 +548,8 @@ namespace HDRExample.Vehicle
                     }
 
                     // Both timers only advance while in recovery.
-                    this.RecoveryTimer += (float)gametime.ElapsedGameTime.Milliseconds / 1000.0f;
-                    this.CrashTimer += (float)gametime.ElapsedGameTime.Milliseconds / 1000.0f;
+                    this.RecoveryTimer += gametime.ElapsedGameTime.Milliseconds / 1000.0f;
+                    this.CrashTimer += gametime.ElapsedGameTime.Milliseconds / 1000.0f;
 
                     // After 3 seconds in recovery without meeting the exit test, the car is reset
                     // by the track manager.
