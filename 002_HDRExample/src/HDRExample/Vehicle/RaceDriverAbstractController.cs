@@ -334,8 +334,6 @@ namespace HDRExample.Vehicle
                     carsystem = ParentObject.Components.GetComponent<CarController>();
                 }
 
-                Matrix m = ParentObject.World;
-                Vector3 pos = m.Translation;
                 this.CurrentInterfaceNum = 0;
                 this.ConnectionStatus = GI_RaceDriverController_ConnectionStatus.Connected;
                 // PreviousInterfaceNum is the waypoint before the current one, wrapping to the
@@ -351,9 +349,9 @@ namespace HDRExample.Vehicle
 
                     // Forward and target direction are flattened to the XZ plane and normalized,
                     // so heights do not affect steering comparisons.
-                    this.ForwardVector2D = new Vector3(ParentObject.World.Forward.X, (float)0f, ParentObject.World.Forward.Z);
+                    this.ForwardVector2D = new Vector3(ParentObject.World.Forward.X, 0f, ParentObject.World.Forward.Z);
                     this.ForwardVector2D.Normalize();
-                    this.CurrentTargetLook2D = new Vector3(this.CurrentTarget.Direction.X, (float)0f, this.CurrentTarget.Direction.Z);
+                    this.CurrentTargetLook2D = new Vector3(this.CurrentTarget.Direction.X, 0f, this.CurrentTarget.Direction.Z);
                     this.CurrentTargetLook2D.Normalize();
                 }
             }
@@ -374,7 +372,7 @@ namespace HDRExample.Vehicle
             // downforce.
             if (rigidbody.LinearVelocity.LengthSquared() > 100)
             {
-                (rigidbody.PhysicsEntity as Entity).ApplyLinearImpulse(ref down);
+                rigidbody.PhysicsEntity.ApplyLinearImpulse(ref down);
             }
             // A car whose height drops below -7.5 is treated as fallen off the track and is handed
             // to the track manager for a reset. This check runs every update and does not look at
