@@ -18,7 +18,7 @@ namespace HDRExample.Vehicle
 {
     /// <summary>
     /// Human-driven controller. It tracks track interfaces by plane crossings, counts laps,
-    /// switches recovery mode and maps the gamepad to throttle (av) and steering (aw).
+    /// switches recovery mode and maps the gamepad to throttleInput and steeringInput.
     /// </summary>
     public class PlayerControl : RaceDriverAbstractController
     {
@@ -261,8 +261,8 @@ namespace HDRExample.Vehicle
                     && TrackManager.GetCompetitorInfo(TrackManagerID).GetGameManagerID() == 0))
                 {
                     GTAttack.Input.PlayerInput input = (SessionManager.GetIdentifiedPlayer(LogicalPlayerIndex.One) != null) ? SessionManager.GetIdentifiedPlayer(LogicalPlayerIndex.One).Input : null;
-                    // With no identified player, this returns before av and aw are assigned, so
-                    // they keep last update's values.
+                    // With no identified player, this returns before throttleInput and
+                    // steeringInput are assigned, so they keep last update's values.
                     if (input == null) return;
                     // On the reset update, throttle is left unchanged but steering is still read.
                     if (input.Buttons.B.IsReleased && canreset)
@@ -274,30 +274,30 @@ namespace HDRExample.Vehicle
                         // breaking needs to be smoother
                         if ((((IsControlsInverted) ? input.Triggers.RightTrigger : input.Triggers.LeftTrigger) > 0.1f))
                         {
-                            av = IsControlsInverted ? -input.Triggers.RightTrigger : -input.Triggers.LeftTrigger;
+                            throttleInput = IsControlsInverted ? -input.Triggers.RightTrigger : -input.Triggers.LeftTrigger;
                             isBraking = true;
                         }
                         else if ((((IsControlsInverted) ? input.Triggers.LeftTrigger : input.Triggers.RightTrigger) > 0.1f))
                         {
                             MyCar.ReleaseBrake();
-                            av = IsControlsInverted ? input.Triggers.LeftTrigger : input.Triggers.RightTrigger;
+                            throttleInput = IsControlsInverted ? input.Triggers.LeftTrigger : input.Triggers.RightTrigger;
                         }
                         else
                         {
                             MyCar.ReleaseBrake();
-                            av = 0;
+                            throttleInput = 0;
                         }
                     }
 
-                    aw = IsControlsInverted ? -input.ThumbSticks.LeftStick.X : input.ThumbSticks.LeftStick.X;
+                    steeringInput = IsControlsInverted ? -input.ThumbSticks.LeftStick.X : input.ThumbSticks.LeftStick.X;
 
                 }
                 else
                 {
                     GamePadState state = GamePad.GetState(HDRGame.Player2);
 
-                    // A disconnected pad returns early: av, aw and previousinput keep their old
-                    // values.
+                    // A disconnected pad returns early: throttleInput, steeringInput and
+                    // previousinput keep their old values.
                     if (!state.IsConnected)
                     {
                         return;
@@ -314,22 +314,22 @@ namespace HDRExample.Vehicle
                         // breaking needs to be smoother
                         if ((((IsControlsInverted) ? state.Triggers.Right : state.Triggers.Left) > 0.1f))
                         {
-                            av = IsControlsInverted ? -state.Triggers.Right : -state.Triggers.Left;
+                            throttleInput = IsControlsInverted ? -state.Triggers.Right : -state.Triggers.Left;
                             isBraking = true;
                         }
                         else if ((((IsControlsInverted) ? state.Triggers.Left : state.Triggers.Right) > 0.1f))
                         {
                             MyCar.ReleaseBrake();
-                            av = IsControlsInverted ? state.Triggers.Left : state.Triggers.Right;
+                            throttleInput = IsControlsInverted ? state.Triggers.Left : state.Triggers.Right;
                         }
                         else
                         {
                             MyCar.ReleaseBrake();
-                            av = 0;
+                            throttleInput = 0;
                         }
                     }
 
-                    aw = IsControlsInverted ? -state.ThumbSticks.Left.X : state.ThumbSticks.Left.X;
+                    steeringInput = IsControlsInverted ? -state.ThumbSticks.Left.X : state.ThumbSticks.Left.X;
 
                     // Stored after the reset check so the next update can detect a release.
                     previousinput = state;
@@ -340,8 +340,8 @@ namespace HDRExample.Vehicle
             {
                 // Outside active racing, or when not engaged, the car gets no throttle or
                 // steering.
-                aw = 0.0f;
-                av = 0.0f;
+                steeringInput = 0.0f;
+                throttleInput = 0.0f;
             }
         }
 
@@ -380,12 +380,12 @@ namespace HDRExample.Vehicle
 
         public override float GetSteering()
         {
-            return aw;
+            return steeringInput;
         }
 
         public override float GetThrottle()
         {
-            return av;
+            return throttleInput;
         }
 
         public override bool IsActive()

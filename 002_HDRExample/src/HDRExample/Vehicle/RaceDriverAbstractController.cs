@@ -68,14 +68,14 @@ namespace HDRExample.Vehicle
         #region brake and throttle
 
         /// <summary>
-        /// The av.
+        /// The throttle input.
         /// </summary>
-        protected float av;
+        protected float throttleInput;
 
         /// <summary>
-        /// The aw.
+        /// The steering input.
         /// </summary>
-        protected float aw;
+        protected float steeringInput;
 
         /// <summary>
         /// AI Driver braking
