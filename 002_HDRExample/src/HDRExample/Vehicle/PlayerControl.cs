@@ -166,14 +166,14 @@ namespace HDRExample.Vehicle
 
                 VelocityVector2D.X = rigidbody.LinearVelocity.X;
                 VelocityVector2D.Z = rigidbody.LinearVelocity.Z;
-                // At rest this becomes NaN, so DotValue2 compares false in every test below.
+                // At rest this becomes NaN, so VelocityDot compares false in every test below.
                 VelocityVector2D.Normalize();
                 
                 // Example: 10 units/s gives 35 from GetCurrentMPH and about 9.72 here.
                 float VelocityMPS = GetCurrentMPH() / 3.6f;
 
-                float DotValue1 = Vector3.Dot(ForwardVector2D, CurrentTargetLook2D);
-                float DotValue2 = Vector3.Dot(VelocityVector2D, CurrentTargetLook2D);
+                float ForwardDot = Vector3.Dot(ForwardVector2D, CurrentTargetLook2D);
+                float VelocityDot = Vector3.Dot(VelocityVector2D, CurrentTargetLook2D);
 
                 // One third of the slower of the two targets' Speed0.
                 float MinTargetSpeed = MathHelper.Min(CurrentTarget.Speed0,
@@ -202,12 +202,12 @@ namespace HDRExample.Vehicle
                    
 
                     //If current navmode == driving
-                    if (DotValue1 < 0.25881f) //75 degrees
+                    if (ForwardDot < 0.25881f) //75 degrees
                     {
                         ActivateRecovery = true;
                     }
                     //somewhat facing another directions, not speeding up
-                    else if (DotValue2 <= 0.0f)
+                    else if (VelocityDot <= 0.0f)
                     {
                          ActivateRecovery = true;
                     }
@@ -226,7 +226,7 @@ namespace HDRExample.Vehicle
                 {
                     // Mirrors the entry tests: recovery ends only when the car faces within 75
                     // degrees of the target, moves toward it and exceeds MinTargetSpeed.
-                    if ((DotValue1 >= 0.25881f) && (DotValue2 >= 0.0f) && (VelocityMPS > MinTargetSpeed))
+                    if ((ForwardDot >= 0.25881f) && (VelocityDot >= 0.0f) && (VelocityMPS > MinTargetSpeed))
                     {
                         ActivateRecoveryMode(false);
                         CrashTimer = 0.0f;
