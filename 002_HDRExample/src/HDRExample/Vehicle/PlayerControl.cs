@@ -68,9 +68,7 @@ namespace HDRExample.Vehicle
                 CurrTargetNoY.Normalize();
                 PrevTargetNoY.Normalize();
                 
-                Matrix CurrMat = CurrentTarget.ParentObject.World;
-                
-                TrackManager.ConstructPlane(ref CurrTargetNoY, CurrMat.Translation, out CurrentTargetPlane);
+                TrackManager.ConstructPlane(ref CurrTargetNoY, CurrentTarget.ParentObject.World.Translation, out CurrentTargetPlane);
                 TrackManager.ConstructPlane(ref PrevTargetNoY, PreviousTarget.ParentObject.World.Translation, out PreviousTargetPlane);
 
                 // A non-negative distance means the car has passed the current interface's plane
