@@ -196,8 +196,8 @@ namespace HDRExample.Vehicle
 				float currentMPHConvert = GetCurrentMPH() / 3.6f;
 
 				//Calculate the angle formed between driver car's velocity and current target waypoint
-				float velocity2TargetAngle = Vector3.Dot(ForwardVector2D, CurrentTargetLook2D);
-				float linear2TargetAngle = Vector3.Dot(VelocityVector2D, CurrentTargetLook2D);
+				float forwardDot = Vector3.Dot(ForwardVector2D, CurrentTargetLook2D);
+				float velocityDot = Vector3.Dot(VelocityVector2D, CurrentTargetLook2D);
 				
 
 				// The slower of the two waypoints, divided by 3. With Speed0 values of 90 and 60
@@ -222,11 +222,11 @@ namespace HDRExample.Vehicle
 					//Apply recovery mode if the vehicle is not pointed mostly in the same direction as the current target
 					//Or the turning point target
 					//Or if the speed calculated is too slow and there's no collision in the AI
-  					if (velocity2TargetAngle < 0.25881)
+  					if (forwardDot < 0.25881)
 					{
 						shouldRecover = true;
 					}
-					else if (linear2TargetAngle <= 0.0)
+					else if (velocityDot <= 0.0)
 					{
 						shouldRecover = true;
 					}
@@ -245,7 +245,7 @@ namespace HDRExample.Vehicle
 				else if (NavMode == GI_RaceDriverNavigationMode.Recovery)
 				{
 					//Return back to original course?
-					if (velocity2TargetAngle >= 0.25881 && linear2TargetAngle >= 0.0 && currentMPHConvert > targetSpeed)
+					if (forwardDot >= 0.25881 && velocityDot >= 0.0 && currentMPHConvert > targetSpeed)
 					{
 						ActivateRecoveryMode(false);
 						CrashTimer = 0f; // Restart timer.
