@@ -94,12 +94,10 @@ namespace HDRExample.Vehicle
 				currTargetDir.Normalize();
 				prevTargetDir.Normalize();
 
-				Matrix currentTargetMatrix = CurrentTarget.ParentObject.World;
-
 				// The checks below treat a non-negative distance from the current plane as
 				// crossed, and a negative distance from the previous plane as having fallen back
 				// behind it.
-				TrackManager.ConstructPlane(ref currTargetDir, currentTargetMatrix.Translation, out CurrentTargetPlane);
+				TrackManager.ConstructPlane(ref currTargetDir, CurrentTarget.ParentObject.World.Translation, out CurrentTargetPlane);
 				TrackManager.ConstructPlane(ref prevTargetDir, PreviousTarget.ParentObject.World.Translation, out PreviousTargetPlane);
 
 				//Determine if vehicle has progressed to the next waypoint along the track
@@ -395,7 +393,6 @@ namespace HDRExample.Vehicle
 			MyCar = ParentObject.Components.GetComponent<BEPUVehicle>(false);
 
 			networkmanager =
-				(HDRExample.LiveSessions.Live.GamePlayNetworkManager)
 				Application.SunBurn.GetManager<GamePlayNetworkManager>(true);
 		}
 
