@@ -270,8 +270,8 @@ namespace HDRExample.Vehicle
                 // The look-ahead distance grows with speed but is clamped; for example, a ratio of
                 // 0.5 at 60 gives 30 unless that falls outside the min/max range. The lane-change
                 // blend is held to 0..1, and 150 is passed as a fixed argument.
-                Vector3 raheaddir = TrackManager.GetRoadAheadDirection(CurrentInterfaceNum, TempRLN, PrevRLN, MathHelper.Clamp(LaneChangeInterpolator / LaneChangeDuration, 0, 1), CurrentPosition, proc_predictDist, ref mergeInProgress, 150, ref mergeAheadDistance);
-                VectorToTarget = raheaddir - CurrentPosition;
+                Vector3 roadAheadPoint = TrackManager.GetRoadAheadDirection(CurrentInterfaceNum, TempRLN, PrevRLN, MathHelper.Clamp(LaneChangeInterpolator / LaneChangeDuration, 0, 1), CurrentPosition, proc_predictDist, ref mergeInProgress, 150, ref mergeAheadDistance);
+                VectorToTarget = roadAheadPoint - CurrentPosition;
 
                 // update other useful vectors
                 ForwardVector2D.X = MyTransform.Forward.X;
@@ -304,19 +304,19 @@ namespace HDRExample.Vehicle
                 VectorToTarget.Normalize();
 
                 //now turning
-                Vector3 OtherNormalize = new Vector3(MyTransform.Forward.X, 0, MyTransform.Forward.Z);
-                OtherNormalize.Normalize();
-                Vector3 yoh = Vector3.Cross(OtherNormalize, VectorToTarget);
+                Vector3 flatForward = new Vector3(MyTransform.Forward.X, 0, MyTransform.Forward.Z);
+                flatForward.Normalize();
+                Vector3 cross = Vector3.Cross(flatForward, VectorToTarget);
 
 
-                float CrossY = 0;
+                float steering = 0;
                 // The cross product's length is the sine of the angle to the target, scaled by
                 // 7.5, so about 7.7 degrees already reaches full lock once clamped. A positive Y,
                 // meaning the target lies to the left, makes the value negative.
-                CrossY = (yoh.Length()) * 7.5f;
-                if (yoh.Y > 0)
+                steering = (cross.Length()) * 7.5f;
+                if (cross.Y > 0)
                 {
-                    CrossY = -(CrossY);
+                    steering = -(steering);
                 }
 
                 // At low speed this blend factor is small, so steering changes slowly; at 80 or
@@ -324,7 +324,7 @@ namespace HDRExample.Vehicle
                 // steering moves halfway toward the target each frame.
                 float angleBiasFactor = (float)Math.Min(CurrentSpeed / maxSpeedBias, 1.0f);
 
-                float sex = MathHelper.Lerp(Steering, MathHelper.Clamp(CrossY, -1, 1), angleBiasFactor);
+                float sex = MathHelper.Lerp(Steering, MathHelper.Clamp(steering, -1, 1), angleBiasFactor);
 
 
 
