@@ -127,9 +127,7 @@ namespace HDRExample.Vehicle
             CurrentTargetLook3D.Normalize();
             PreviousTargetLook3D.Normalize();
 
-            Matrix matrix;
-            matrix = CurrentTarget.ParentObject.World;
-            TrackManager.ConstructPlane(ref CurrentTargetLook3D, matrix.Translation, out CurrentTargetPlane);
+            TrackManager.ConstructPlane(ref CurrentTargetLook3D, CurrentTarget.ParentObject.World.Translation, out CurrentTargetPlane);
             TrackManager.ConstructPlane(ref PreviousTargetLook3D, PreviousTarget.ParentObject.World.Translation, out PreviousTargetPlane);
 
             // A non-negative plane distance means the car has crossed the current interface, so it
@@ -181,9 +179,7 @@ namespace HDRExample.Vehicle
             if (tarNode == null)
                 return;
 
-            float _node = tarNode.GetProcessedSpeed();
-            float DistanceToTarget = Vector3.Distance(tarNode.Position, CurrentPosition);
-            CurrentTargetSpeed = _node / 2;
+            CurrentTargetSpeed = tarNode.GetProcessedSpeed() / 2;
         }
 
         public override void OnUpdate(GameTime gametime)
@@ -240,7 +236,6 @@ namespace HDRExample.Vehicle
             if (!(TrackManager == null) && !(ConnectionStatus == GI_RaceDriverController_ConnectionStatus.Disconnected))
             {
                 CurrentSpeed = GetCurrentMPH();
-                var Status = TrackManager.GetRaceStatus();
 
 
                 // Braking and merge state are reset every frame; only the throttle comparison
@@ -259,8 +254,7 @@ namespace HDRExample.Vehicle
                 TempRLN = CurrentTarget.GetMatchingRaceLineNodeIndex(CurrRLN);
 
 
-                RaceTrackManager_RaceLineNode oTarget = CurrentTarget.nodes[TempRLN];
-                ComputeTargetSpeed(oTarget);
+                ComputeTargetSpeed(CurrentTarget.nodes[TempRLN]);
                 TargetSpeed = CurrentTargetSpeed;
 
                 // now we can find the direction to the target
@@ -280,12 +274,6 @@ namespace HDRExample.Vehicle
 
                 VelocityVector2D.X = rigidbody.LinearVelocity.X;
                 VelocityVector2D.Z = rigidbody.LinearVelocity.Z;
-
-                Vector3 VelocityVector2DNormalized = VelocityVector2D;
-                VelocityVector2DNormalized.Normalize();
-
-                float factor1 = Vector3.Dot(ForwardVector2D, CurrentTargetLook2D);
-                float factor2 = Vector3.Dot(VelocityVector2DNormalized, CurrentTargetLook2D);
 
 
                 // Throttle is the fraction of the car's top speed the target asks for; a target of
@@ -324,11 +312,7 @@ namespace HDRExample.Vehicle
                 // steering moves halfway toward the target each frame.
                 float angleBiasFactor = (float)Math.Min(CurrentSpeed / maxSpeedBias, 1.0f);
 
-                float sex = MathHelper.Lerp(Steering, MathHelper.Clamp(steering, -1, 1), angleBiasFactor);
-
-
-
-                Steering = sex;
+                Steering = MathHelper.Lerp(Steering, MathHelper.Clamp(steering, -1, 1), angleBiasFactor);
                 PrevSpeed = TargetSpeed;
             }
             else
@@ -393,8 +377,6 @@ namespace HDRExample.Vehicle
             MyCar = ParentObject.Components.GetComponent<BEPUVehicle>(true);
 
             carsystem = ParentObject.Components.GetComponent<SiraCarController>(true);
-
-            BEPUBox sex = ParentObject.Components.GetComponent<BEPUBox>(true);
 
             // Requires a BEPUVehicle on the same parent, because speed readings and impulses go
             // through its body component.
