@@ -260,7 +260,7 @@ namespace HDRExample.Vehicle
                 // now we can find the direction to the target
                 // this will be from the current node to the next node with a safe prediction window
 
-                float proc_predictDist = (float)(MathHelper.Clamp(CurrentSpeed * PredictionSpeedRatio, MinPredictionDistance, MaxPredictionDistance));
+                float proc_predictDist = MathHelper.Clamp(CurrentSpeed * PredictionSpeedRatio, MinPredictionDistance, MaxPredictionDistance);
                 // The look-ahead distance grows with speed but is clamped; for example, a ratio of
                 // 0.5 at 60 gives 30 unless that falls outside the min/max range. The lane-change
                 // blend is held to 0..1, and 150 is passed as a fixed argument.
@@ -310,7 +310,7 @@ namespace HDRExample.Vehicle
                 // At low speed this blend factor is small, so steering changes slowly; at 80 or
                 // above the clamped target steering is used directly. At 40 the factor is 0.5, so
                 // steering moves halfway toward the target each frame.
-                float angleBiasFactor = (float)Math.Min(CurrentSpeed / maxSpeedBias, 1.0f);
+                float angleBiasFactor = Math.Min(CurrentSpeed / maxSpeedBias, 1.0f);
 
                 Steering = MathHelper.Lerp(Steering, MathHelper.Clamp(steering, -1, 1), angleBiasFactor);
                 PrevSpeed = TargetSpeed;
