@@ -44,7 +44,7 @@ namespace HDRExample.Vehicle
             box.IsDynamic = false;
 
 
-            boxparent.Components.Add((BEPUBox)box);
+            boxparent.Components.Add(box);
             box.Dimensions = BoxDimensions;
         }
 
