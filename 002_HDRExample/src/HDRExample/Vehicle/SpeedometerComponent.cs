@@ -50,11 +50,11 @@ namespace HDRExample.Vehicle
             // swings the needle backwards. The needle sweeps 270 degrees over 186 units, starting
             // at 4 and capped at 270. For example, a scaled 97 gives (97 - 4) * 270 / 186 = 135
             // degrees, and a scaled 0 gives about -5.8 degrees.
-            float mph = (float)Math.Max((this.controller.GetCurrentMPH() * 0.5f), 0);
+            float mph = Math.Max((this.controller.GetCurrentMPH() * 0.5f), 0);
 
             //0.5 times mph is the scaling value to covert mph to the correct unit scale
 
-            HDRGame.needleimage.Rotation = MathHelper.ToRadians((float)Math.Min((mph - 4) * 270f / 186f, 270));
+            HDRGame.needleimage.Rotation = MathHelper.ToRadians(Math.Min((mph - 4) * 270f / 186f, 270));
         }
     }
 }
