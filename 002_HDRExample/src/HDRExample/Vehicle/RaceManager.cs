@@ -285,64 +285,64 @@ namespace HDRExample.Vehicle
             Third.Points += 2;
             
             //Find first points
-            GI_RaceTrackManager_Competitor temp = Competitors[0];
+            GI_RaceTrackManager_Competitor mostpoints = Competitors[0];
             for (int i = 1; i < Competitors.Length; i++)
             {
-                if (Competitors[i].Points > temp.Points)
+                if (Competitors[i].Points > mostpoints.Points)
                 {
-                    temp = Competitors[i];
+                    mostpoints = Competitors[i];
                 }
             }
 
-            FirstPoints = temp;
+            FirstPoints = mostpoints;
 
             //Next highest
-            GI_RaceTrackManager_Competitor temp2 = Competitors[0] == temp ? Competitors[1] : Competitors[0];
+            GI_RaceTrackManager_Competitor secondmostpoints = Competitors[0] == mostpoints ? Competitors[1] : Competitors[0];
 
             for (int i = 0; i < Competitors.Length; i++)
             {
-                if(Competitors[i] == temp)
+                if(Competitors[i] == mostpoints)
                 {
                     continue;
                 }
 
-                if (Competitors[i].Points > temp2.Points)
+                if (Competitors[i].Points > secondmostpoints.Points)
                 {
-                    temp2 = Competitors[i];
+                    secondmostpoints = Competitors[i];
                 }
             }
 
-            SecondPoints = temp2;
+            SecondPoints = secondmostpoints;
 
             // Third starts null because which indices remain unknown until the loop skips the top
             // two.
-            GI_RaceTrackManager_Competitor temp3 = null;
+            GI_RaceTrackManager_Competitor thirdmostpoints = null;
 
             for (int i = 0; i < Competitors.Length; i++)
             {
-                if (Competitors[i] == temp || Competitors[i] == temp2)
+                if (Competitors[i] == mostpoints || Competitors[i] == secondmostpoints)
                 {
                     continue;
                 }
 
-                if (temp3 == null)
+                if (thirdmostpoints == null)
                 {
-                    temp3 = Competitors[i];
+                    thirdmostpoints = Competitors[i];
                     continue;
                 }
 
-                if (Competitors[i].Points > temp3.Points)
+                if (Competitors[i].Points > thirdmostpoints.Points)
                 {
-                    temp3 = Competitors[i];
+                    thirdmostpoints = Competitors[i];
                 }
             }
 
-            ThirdPoints = temp3;
+            ThirdPoints = thirdmostpoints;
 
             //Which one is left over?
             for (int i = 0; i < Competitors.Length; i++)
             {
-                if (Competitors[i] == temp || Competitors[i] == temp2 || Competitors[i] == temp3)
+                if (Competitors[i] == mostpoints || Competitors[i] == secondmostpoints || Competitors[i] == thirdmostpoints)
                 {
                     continue;
                 }
