@@ -351,7 +351,7 @@ namespace HDRExample.Vehicle
             }
 
             //Next track
-            CurrentTrack = (Screens.Tracks)(CurrentTrack + 1);
+            CurrentTrack = CurrentTrack + 1;
 
             //Hit the end of the cup
             if ((int)CurrentTrack > CupList[(int)CurrentCup].lasttrack)
