@@ -485,7 +485,7 @@ namespace HDRExample.Vehicle
 
             // An active override replaces the whole road-ahead lookup. The lane change blend
             // factor is clamped to the range 0 to 1.
-            Vector3 TargetedPosition = isTargetOverride == true ? TargetOverride : TrackManager.GetRoadAheadDirection(CurrentInterfaceNum, TempRLN, PrevRLN,
+            Vector3 TargetedPosition = isTargetOverride == true ? TargetOverride : TrackManager.GetRoadAheadPoint(CurrentInterfaceNum, TempRLN, PrevRLN,
                 MathHelper.Clamp(LaneChangeInterpolator / LaneChangeDuration, 0.0f, 1.0f), CurrentPosition,
                 DistanceToPredict, ref mergeInProgress, 150.0f, ref mergeAheadDistance);
             VectorToTarget = TargetedPosition - CurrentPosition;

@@ -264,7 +264,7 @@ namespace HDRExample.Vehicle
                 // The look-ahead distance grows with speed but is clamped; for example, a ratio of
                 // 0.5 at 60 gives 30 unless that falls outside the min/max range. The lane-change
                 // blend is held to 0..1, and 150 is passed as a fixed argument.
-                Vector3 roadAheadPoint = TrackManager.GetRoadAheadDirection(CurrentInterfaceNum, TempRLN, PrevRLN, MathHelper.Clamp(LaneChangeInterpolator / LaneChangeDuration, 0, 1), CurrentPosition, proc_predictDist, ref mergeInProgress, 150, ref mergeAheadDistance);
+                Vector3 roadAheadPoint = TrackManager.GetRoadAheadPoint(CurrentInterfaceNum, TempRLN, PrevRLN, MathHelper.Clamp(LaneChangeInterpolator / LaneChangeDuration, 0, 1), CurrentPosition, proc_predictDist, ref mergeInProgress, 150, ref mergeAheadDistance);
                 VectorToTarget = roadAheadPoint - CurrentPosition;
 
                 // update other useful vectors

@@ -971,9 +971,9 @@ namespace HDRExample.Vehicle
         }
 
 		/// <summary>
-		/// Calculates the best possible direction for the AI based on lookaheaddistance, and next/prev interfaces. 
+		/// Calculates the best possible point for the AI to aim at based on lookaheaddistance, and next/prev interfaces. 
 		/// </summary>
-		public Vector3 GetRoadAheadDirection(int interfacenum, int rlnindex, int prevrlnindex, float laneInterpolator, Vector3 pos, float lookaheaddistance, ref bool mergeAhead, float mergeAheadDistance, ref float mergeDistanceResult )
+		public Vector3 GetRoadAheadPoint(int interfacenum, int rlnindex, int prevrlnindex, float laneInterpolator, Vector3 pos, float lookaheaddistance, ref bool mergeAhead, float mergeAheadDistance, ref float mergeDistanceResult )
 		{
 			int numInterfaces = TrackInterfaces.Count;
 			float distToNode;
