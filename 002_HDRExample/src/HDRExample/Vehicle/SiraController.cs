@@ -297,14 +297,14 @@ namespace HDRExample.Vehicle
                 Vector3 cross = Vector3.Cross(flatForward, VectorToTarget);
 
 
-                float steering = 0;
+                float targetSteering = 0;
                 // The cross product's length is the sine of the angle to the target, scaled by
                 // 7.5, so about 7.7 degrees already reaches full lock once clamped. A positive Y,
                 // meaning the target lies to the left, makes the value negative.
-                steering = (cross.Length()) * 7.5f;
+                targetSteering = (cross.Length()) * 7.5f;
                 if (cross.Y > 0)
                 {
-                    steering = -(steering);
+                    targetSteering = -(targetSteering);
                 }
 
                 // At low speed this blend factor is small, so steering changes slowly; at 80 or
@@ -312,7 +312,7 @@ namespace HDRExample.Vehicle
                 // steering moves halfway toward the target each frame.
                 float angleBiasFactor = Math.Min(CurrentSpeed / maxSpeedBias, 1.0f);
 
-                Steering = MathHelper.Lerp(Steering, MathHelper.Clamp(steering, -1, 1), angleBiasFactor);
+                Steering = MathHelper.Lerp(Steering, MathHelper.Clamp(targetSteering, -1, 1), angleBiasFactor);
                 PrevSpeed = TargetSpeed;
             }
             else
