@@ -6,8 +6,6 @@ using GTAttack.Logic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using StaticBoxTriggerShape = BEPUphysics.CollisionShapes.ConvexShapes.BoxShape;
-using StaticTriggerInstance = BEPUphysics.Entities.Prefabs.Box;
 using SynapseGaming.LightingSystem.Components;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using BEPUPlugin.Components;
 using SynapseGaming.LightingSystem.Rendering;
 using GTAttack.Sessions;
-using CS = GTAttack.Core.Application;  // convenience alias.
 using HDRExample.LiveSessions.Live;
 
 namespace HDRExample.Vehicle
@@ -23,7 +22,7 @@ namespace HDRExample.Vehicle
             // Both lookups pass true and run at attach time, so the entity needs a BEPUBox and the
             // manager must be registered before this component is added.
             this.box = this.ParentObject.Components.GetComponent<BEPUBox>(true);
-            this.networkmanager = CS.SunBurn.GetManager<GamePlayNetworkManager>(true);
+            this.networkmanager = Application.SunBurn.GetManager<GamePlayNetworkManager>(true);
         }
 
         public override void OnUpdate(GameTime gametime)

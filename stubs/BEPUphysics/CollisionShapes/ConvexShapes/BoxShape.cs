@@ -1,5 +1,5 @@
-// Stand-in for BEPUphysics' BoxShape (BEPUphysics.CollisionShapes.ConvexShapes): only the target
-// of a caller's using alias, so it has no members.
+// Stand-in for BEPUphysics' BoxShape (BEPUphysics.CollisionShapes.ConvexShapes): it only gives the
+// namespace that callers import a type, so it has no members.
 namespace BEPUphysics.CollisionShapes.ConvexShapes
 {
     public class BoxShape
